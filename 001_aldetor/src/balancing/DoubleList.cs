@@ -1,0 +1,12 @@
+using System;
+using aldetor.datatypes;
+using UnityEngine;
+
+
+namespace aldetor.balancing
+{
+	[Serializable]
+	public class DoubleList : GenericList<double>
+	{
+	}
+}

@@ -1,0 +1,11 @@
+using System;
+using aldetor.datatypes;
+
+
+namespace aldetor.balancing
+{
+	[Serializable]
+	public class NotificationEntryList : GenericList<NotificationEntry>
+	{
+	}
+}

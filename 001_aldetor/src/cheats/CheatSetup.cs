@@ -1,0 +1,9 @@
+namespace aldetor.cheats
+{
+    public class CheatSetup
+    {
+        public static void Setup()
+        {
+        }
+    }
+}

@@ -1,0 +1,7 @@
+namespace aldetor.conditions {
+
+	public enum BooleanComparator {
+		isTrue,
+		isFalse
+	}
+}

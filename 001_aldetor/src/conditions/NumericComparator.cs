@@ -1,0 +1,10 @@
+namespace aldetor.conditions {
+
+	public enum NumericComparator {
+		less,
+		lessOrEqual,
+		equals,
+		greaterOrEqual,
+		greater
+	}
+}

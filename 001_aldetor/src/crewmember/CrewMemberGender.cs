@@ -1,0 +1,8 @@
+namespace aldetor.crewmember {
+
+	public enum CrewMemberGender {
+		Male,
+		Female
+	};
+
+}

@@ -1,0 +1,11 @@
+namespace aldetor.crewmember {
+
+	public enum CrewMemberPerkTypes {
+		None,
+		Income,
+		OfflineIncome,
+		Duration,
+		ExtraLootChance,
+		BonusLevel,
+	}
+}

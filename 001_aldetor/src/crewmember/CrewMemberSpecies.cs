@@ -1,0 +1,7 @@
+namespace aldetor.crewmember {
+
+	public enum CrewMemberSpecies {
+		Human,
+		Alien
+	};
+}

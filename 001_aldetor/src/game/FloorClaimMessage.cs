@@ -1,0 +1,10 @@
+using aldetor.balancing;
+using aldetor.util.EventBus;
+namespace aldetor.game {
+
+  public class FloorClaimMessage : EventBusMessage {
+
+    public string towerId;
+    public int floorId;
+  }
+}

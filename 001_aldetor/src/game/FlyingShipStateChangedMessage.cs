@@ -1,0 +1,11 @@
+using aldetor.game.ui;
+using aldetor.util;
+
+namespace aldetor.game
+{
+    public class FlyingShipStateChangedMessage : EventBus.EventBusMessage
+    {
+        public string shipId;
+        public FlyingShipUI.State state;
+    }
+}

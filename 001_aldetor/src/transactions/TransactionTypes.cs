@@ -1,0 +1,28 @@
+namespace aldetor.transactions {
+	public enum TransactionTypes {
+		Unknown,
+		InitGame,
+		UpgradeFloor,
+		ResearchFloor,
+		Suspend,
+		EnterTower,
+		ClaimFloor,
+		LeaveTower,
+		SessionStart,
+		SessionEnd,
+		EnterTower_v2,
+		AddTowerBoost,
+		RemoveTowerBoost,
+		ExtendTowerBoost,
+		ReduceTowerBoost,
+		AddCrewMember,
+		AssignCrewMember,
+		ResignCrewMember,
+		BuyShip,
+		LeaveTower_v2,
+		AddCrewMember_v2,
+		AppsFlyerId,
+		IDFA,
+		Tracking,
+	}
+}

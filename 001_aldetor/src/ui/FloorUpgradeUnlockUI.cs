@@ -1,0 +1,70 @@
+using aldetor.balancing;
+using aldetor.datatypes;
+using aldetor.game.ui;
+using aldetor.objectpool;
+using aldetor.sanitycheck;
+using UnityEngine;
+
+namespace aldetor.ui {
+public class FloorUpgradeUnlockUI : MonoBehaviour, ISanityCheck {
+    [SerializeField] [NotNull] private LocalizableText  LevelText;
+    [SerializeField] [NotNull] private SimpleProgressBar ProgressBar;
+
+    [SerializeField] [NotNull] private GameObject AutoUnloadUI;
+    [SerializeField] [NotNull] private GameObject NewShipUI;
+
+    [SerializeField] [NotNull] private RectTransform ShipLayer;
+    [SerializeField] [NotNull] private GameObject    Bonus50UI;
+    [SerializeField] [NotNull] private GameObject    Bonus100UI;
+
+    private FlyingShipUI shipUI;
+
+    public void OnShow() {
+    }
+
+    public void OnHide() {
+        cleanupShip();
+    }
+
+    public void UpdateUI(int _level, FloorBalancing _balancing) {
+        var sL = 0;
+        var eL = 0;
+        var fType = _balancing.GetNextUnlock(_level, out sL, out eL);
+        if (fType == FloorUnlockType.None) {
+            LevelText.gameObject.SetActive(false);
+            ProgressBar.gameObject.SetActive(false);
+        } else {
+            LevelText.gameObject.SetActive(true);
+            LevelText.SetText(eL);
+            ProgressBar.SetProgress((_level - sL) / ((float) (eL - sL)));
+        }
+        AutoUnloadUI.SetActive(fType == FloorUnlockType.Auto_Unload);
+        NewShipUI.SetActive(fType == FloorUnlockType.New_Ship);
+        Bonus50UI.SetActive(fType == FloorUnlockType.Bonus_50);
+        Bonus100UI.SetActive(fType == FloorUnlockType.Bonus_100);
+
+        if (fType == FloorUnlockType.New_Ship) {
+            setShip(_balancing.ShipPrefab);
+        }
+    }
+
+    private void setShip(FlyingShipUI _prefab) {
+        cleanupShip();
+        var go = PooledObjectManager.Instance.GetObject(_prefab);
+        go.transform.SetParent(ShipLayer, false);
+        shipUI = go.GetComponent<FlyingShipUI>();
+        shipUI.StartStaticAnim();
+    }
+
+    private void cleanupShip() {
+        if (shipUI != null) {
+            PooledObjectManager.Instance.ReleaseObject(shipUI);
+            shipUI = null;
+        }
+    }
+
+    public bool DoSanityCheck(ISanityCheckLogger _log) {
+        return SanityCheckUtil.checkAttributes(this, _log);
+    }
+}
+}

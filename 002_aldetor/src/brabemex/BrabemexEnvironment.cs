@@ -1,0 +1,14 @@
+/*
+ * Picks which backend the client targets: Staging for development or Live.
+ */
+namespace aldetor.brabemex
+{
+	/// <summary>
+	/// Indicates if you're developing against Staging or Production.
+	/// </summary>
+	public enum BrabeMexEnvironment
+	{
+	    Staging,
+	    Live
+	}
+}

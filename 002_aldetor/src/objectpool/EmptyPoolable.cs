@@ -1,0 +1,13 @@
+namespace aldetor.objectpool
+{
+    public class EmptyPoolable : Poolable
+    {
+        public override void OnPooledInit()
+        {
+        }
+
+        public override void OnPooledRelease()
+        {
+        }
+    }
+}

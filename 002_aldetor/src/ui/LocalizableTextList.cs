@@ -1,0 +1,11 @@
+using System;
+using aldetor.datatypes;
+
+namespace aldetor.ui
+{
+    [Serializable]
+    public class LocalizableTextList : GenericList<LocalizableText>
+    {
+
+    }
+}
