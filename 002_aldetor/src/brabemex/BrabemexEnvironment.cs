@@ -1,5 +1,5 @@
 /*
- * Picks which backend the client targets: Staging for development or Live.
+ * Picks which backend the client targets: Staging for development, Test or Live.
  */
 namespace aldetor.brabemex
 {
@@ -9,6 +9,7 @@ namespace aldetor.brabemex
 	public enum BrabeMexEnvironment
 	{
 	    Staging,
-	    Live
+	    Live,
+	    Test
 	}
 }
