@@ -182,7 +182,7 @@ namespace aldetor.tests
         {
             [NotNull]
             public GameObject Target;
-            public GameObject Optional;
+            public GameObject Optional = null;
         }
 
         private class ListLogger : ISanityCheckLogger
