@@ -4,6 +4,8 @@ using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
+using aldetor.transactions;
+using aldetor.transactions.db;
 using UnityEngine;
 using Xunit;
 
@@ -34,6 +36,41 @@ namespace aldetor.tests
             }
             catch (IOException)
             {
+            }
+        }
+
+        /// <summary>
+        /// A start of the game over the data folder as Lifecycle.Start makes it: fresh singletons,
+        /// the transaction registry, then the DB.
+        /// </summary>
+        protected static TransactionDBManager StartGame()
+        {
+            ResetSingletons();
+            TransactionDBSetup.Setup();
+            RunToEnd(TransactionDBManager.Instance.Initialize());
+            Assert.True(TransactionDBManager.Instance.IsReady);
+            return TransactionDBManager.Instance;
+        }
+
+        /// <summary>
+        /// The first start: StartGame and the new game's InitGameTransaction.
+        /// </summary>
+        protected static void StartNewGame(string _abGroup = null)
+        {
+            StartGame();
+            InitGameTransaction init = new InitGameTransaction();
+            init.SetABGroup(_abGroup);
+            Apply(init);
+        }
+
+        /// <summary>
+        /// Applies transactions through the manager as the game does; each must be taken.
+        /// </summary>
+        protected static void Apply(params TransactionV1[] _transactions)
+        {
+            foreach (TransactionV1 transaction in _transactions)
+            {
+                Assert.True(TransactionDBManager.Instance.ApplyTransaction(transaction), transaction.GetType().Name);
             }
         }
 

@@ -1,5 +1,5 @@
 using aldetor.balancing;
-using aldetor.util.EventBus;
+using static aldetor.util.EventBus;
 namespace aldetor.game {
 
   public class FloorResearchMessage : EventBusMessage {

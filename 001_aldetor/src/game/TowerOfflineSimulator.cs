@@ -245,6 +245,7 @@ namespace aldetor.game
 					 {
 						  result.completions += 1;
 						  _secondsLeft -= restTime;
+						  result.progress = 0f;
 					 }
 					 else
 					 {

@@ -1,4 +1,3 @@
-using aldetor.basic_types;
 using aldetor.util;
 using aldetor.transactions.db;
 

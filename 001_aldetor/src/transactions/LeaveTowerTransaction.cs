@@ -1,11 +1,9 @@
 using System;
 using System.Collections.Generic;
 
-using aldetor.basic_types;
 using aldetor.util;
 using aldetor.transactions.db;
 
-using code.util;
 
 using UnityEngine;
 

@@ -1,10 +1,8 @@
 using System;
 
-using aldetor.basic_types;
 using aldetor.util;
 using aldetor.transactions.db;
 
-using code.util;
 
 using UnityEngine;
 

@@ -1,8 +1,6 @@
-using aldetor.basic_types;
 using aldetor.util;
 using aldetor.transactions.db;
 
-using code.util;
 
 using UnityEngine;
 

@@ -1,6 +1,5 @@
 using System;
 
-using aldetor.basic_types;
 using aldetor.util;
 using aldetor.transactions.db;
 

@@ -46,7 +46,7 @@ namespace aldetor.ui {
                 @from = amountEasing.Current;
             }
             double to = CurrencyManager.Instance.Credits;
-            amountEasing = new DoubleEasing(from, to, 0.5, SplineEasing.EaseInOut);
+            amountEasing = new DoubleEasing(from, to, 0.5, SplineEasing.QuadInOut);
             currentAmount = to;
         }
 

@@ -9,7 +9,6 @@ using aldetor.settings;
 using aldetor.sound;
 using aldetor.transactions.db;
 using aldetor.util;
-using aldetor.util.singleton;
 using UnityEngine;
 using UnityEngine.UI;
 

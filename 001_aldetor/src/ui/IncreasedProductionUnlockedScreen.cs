@@ -2,7 +2,6 @@ using UnityEngine;
 using aldetor.sanitycheck;
 using aldetor.ui;
 using aldetor.datatypes;
-using aldetor.dev;
 
 namespace aldetor.ui {
 

@@ -3,8 +3,6 @@ using UnityEngine.UI;
 using System;
 using aldetor.sanitycheck;
 using aldetor.datatypes;
-using aldetor.dev;
-using aldetor.transition;
 
 namespace aldetor.ui {
 	public class LeaveGameScreen : IScreen, ISanityCheck {

@@ -4,7 +4,6 @@ using aldetor.game.ui;
 using aldetor.balancing;
 using aldetor.ui;
 using aldetor.datatypes;
-using aldetor.dev;
 
 namespace aldetor.ui {
 

@@ -22,7 +22,7 @@ public class SimpleProgressBar : MonoBehaviour, ISanityCheck {
 	private float progress = 0;
 	private ValueEasing progressEasing = null;
 
-	public void SetProgress (float _progress, bool _animated)
+	public void SetProgress (float _progress, bool _animated = false)
 	{
 		if (!_animated)
 		{

@@ -10,12 +10,10 @@ using aldetor.util;
 using aldetor.ui;
 using aldetor.ui.fx;
 using aldetor.sanitycheck;
-using aldetor.events;
 using aldetor.transactions.db;
 using aldetor.transactions;
 using aldetor.datatypes;
 using aldetor.balancing;
-using aldetor.analytics;
 	
 public class FloorUI : Poolable, ISanityCheck {
 

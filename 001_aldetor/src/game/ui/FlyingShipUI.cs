@@ -108,8 +108,8 @@ namespace aldetor.game.ui
         {
             GameObject o = PooledObjectManager.Instance.GetObject(spawnAnim);
             o.transform.SetParent(ShipContainer.transform, false);
-            OneTimePoolableAnim spawnAnim = o.GetComponent<OneTimePoolableAnim>();
-            spawnAnim.StartAnimation();
+            OneTimePoolableAnim anim = o.GetComponent<OneTimePoolableAnim>();
+            anim.StartAnimation();
         }
 
         public float Progress

@@ -7,8 +7,6 @@ using aldetor.objectpool;
 using aldetor.util;
 using aldetor.ui;
 using aldetor.sanitycheck;
-using aldetor.events;
-using aldetor.analytics;
 using aldetor.datatypes;
 using aldetor.balancing;
 using aldetor.transactions.db;

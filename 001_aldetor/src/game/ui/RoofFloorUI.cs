@@ -6,10 +6,7 @@ using aldetor.objectpool;
 using aldetor.ui;
 using aldetor.util;
 using aldetor.datatypes;
-using aldetor.ab;
 using aldetor.balancing;
-using aldetor.analytics;
-using aldetor.events;
 using aldetor.sound;
 using aldetor.sanitycheck;
 

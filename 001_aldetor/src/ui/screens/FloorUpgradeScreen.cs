@@ -1,6 +1,5 @@
 using aldetor.balancing;
 using aldetor.datatypes;
-using aldetor.financial;
 using aldetor.game;
 using aldetor.objectpool;
 using aldetor.sanitycheck;

@@ -1,0 +1,27 @@
+/*
+ * One perk of a crew member: its type and its value (a fraction for the percentage perks, levels
+ * for BonusLevel).
+ */
+using aldetor.crewmember;
+using System;
+
+namespace aldetor.transactions.db
+{
+  [System.Serializable]
+  public class TowersTowerCrewMemberPerk
+  {
+    [UnityEngine.SerializeField]
+    private CrewMemberPerkTypes type;
+    public CrewMemberPerkTypes Type { get { return type; } }
+
+    [UnityEngine.SerializeField]
+    private float value;
+    public float Value { get { return value; } }
+
+    public TowersTowerCrewMemberPerk(CrewMemberPerkTypes _type, float _value)
+    {
+      type = _type;
+      value = _value;
+    }
+  }
+}
