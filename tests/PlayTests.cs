@@ -1,0 +1,139 @@
+// The game as a player starts it: the example's scenes and the data of Resources on the engine
+// loop, with the server stand-in, the player tapping the real buttons.
+using System.IO;
+using aldetor.brabemex;
+using aldetor.example;
+using aldetor.game;
+using aldetor.transactions.db;
+using aldetor.ui;
+using stubs.server;
+using UnityEngine;
+using Xunit;
+
+namespace aldetor.tests
+{
+    public abstract class PlayTest : GameTest
+    {
+        protected readonly GameServer Server;
+
+        protected PlayTest()
+        {
+            BrabeMexConfig config = Resources.Load<BrabeMexConfig>("BrabeMexconfig");
+            Server = new GameServer(config.BaseURL, config.Auth, config.GameDB, Path.Combine(DataPath, "server", "users.json"));
+            Server.Start();
+        }
+
+        public override void Dispose()
+        {
+            base.Dispose();
+            Server.Dispose();
+        }
+
+        /// <summary>
+        /// Starts the game as the phone does and waits for the first screen.
+        /// </summary>
+        protected static void Boot()
+        {
+            EngineLoop.Reset();
+            ResetSingletons();
+            Scenes.Start();
+            EngineLoop.Run(1f);
+        }
+
+        protected static void Tap(string _id)
+        {
+            Assert.True(Phone.Tap(_id), _id + " is not on the screen:\n" + Phone.Describe());
+            EngineLoop.Run(0.5f);
+        }
+
+        protected static string TopScreen
+        {
+            get { return ScreenController.MenuInstance.GetCurrentScreenId() == null ? null : ScreenController.MenuInstance.GetComponentsInChildren<IScreen>()[ScreenController.MenuInstance.ScreenCount - 1].name; }
+        }
+
+        /// <summary>
+        /// A new game: consent given, the tower open, the first ship bought in the floor screen.
+        /// </summary>
+        protected static void StartWithShip()
+        {
+            Boot();
+            Tap("AcceptButton");
+            Assert.True(EngineLoop.RunUntil(() => TowerContext.Instance != null, 5f));
+            Tap("ship_1_0");
+            Tap("buy_0");
+            Tap("OkButton");
+            Tap("CloseButton");
+        }
+    }
+
+    public class StartTests : PlayTest
+    {
+        [Fact]
+        public void FirstStartAsksForConsentUntilGivenThenStartsANewGameAndRegisters()
+        {
+            Boot();
+            Assert.StartsWith("DSGVOScreen", TopScreen);
+            Tap("DeclineButton");
+            Assert.StartsWith("DSGVODeclinedScreen", TopScreen);
+            Tap("BackButton");
+            Assert.StartsWith("DSGVOScreen", TopScreen);
+            Assert.Equal(0UL, TransactionDBManager.Instance.LatestLiveTransaction);
+
+            Tap("AcceptButton");
+            Assert.True(EngineLoop.RunUntil(() => TowerContext.Instance != null && TransactionDBManager.Instance.User.HasCredentials, 5f));
+            TransactionDBManager db = TransactionDBManager.Instance;
+            Assert.Contains(db.Statistics.meta.ABGroup, new[] { "gameplay_v02_ref", "gameplay_v02_no_banner", "gameplay_v02_info_ui", "gameplay_v02_tutorial" });
+            TowersTowerFloor floor = db.Towers.GetTower("Tower_01").GetFloor(1);
+            Assert.True(floor.IsClaimed && floor.Level == 1);
+            Assert.True(EngineLoop.RunUntil(() => BrabeMexUserService.Instance.HasSessionId, 5f));
+            string screen = Phone.Describe();
+            Assert.Contains("(ship_1_0)", screen);
+            Assert.Contains("(upgrade_1)", screen);
+            Assert.Contains("Claim for 50", screen);
+        }
+
+        [Fact]
+        public void ABoughtShipFliesOutAndBackAndBringsCredits()
+        {
+            StartWithShip();
+            Assert.Equal(0, CurrencyManager.Instance.Credits);
+
+            Tap("ship_1_0");
+            EngineLoop.Run(6f);
+
+            Assert.Equal(5, CurrencyManager.Instance.Credits);
+            Assert.Contains("Credits 5", Phone.Describe());
+        }
+
+        [Fact]
+        public void TheTransactionsReachTheServerAndAreAcknowledged()
+        {
+            StartWithShip();
+            Tap("menu");
+            Assert.True(EngineLoop.RunUntil(() => TransactionDBManager.Instance.LatestAckTransaction == TransactionDBManager.Instance.LatestLiveTransaction, 20f));
+
+            TransactionDBManager db = TransactionDBManager.Instance;
+            Assert.Equal((int)db.LatestLiveTransaction, Server.GetTransactions(db.User.UserID).Count);
+            Assert.Equal(db.LatestLiveTransaction, Server.GetLatestTransaction(db.User.UserID));
+            Assert.Contains("(Not synced: 0)", Phone.Describe());
+        }
+
+        [Fact]
+        public void ASecondStartSkipsConsentLogsInAndShowsTheSameTower()
+        {
+            StartWithShip();
+            Tap("ship_1_0");
+            EngineLoop.Run(6f);
+            string user = TransactionDBManager.Instance.User.UserID;
+            EngineLoop.SetPaused(true);
+
+            Boot();
+            Assert.True(EngineLoop.RunUntil(() => TowerContext.Instance != null, 5f));
+            Assert.True(EngineLoop.RunUntil(() => BrabeMexUserService.Instance.HasSessionId, 5f));
+            Assert.Equal(user, TransactionDBManager.Instance.User.UserID);
+            Assert.Equal(5, CurrencyManager.Instance.Credits);
+            Assert.True(TransactionDBManager.Instance.Towers.GetTower("Tower_01").GetFloor(1).HasBoughtShip(0));
+            Assert.Contains("Credits 5", Phone.Describe());
+        }
+    }
+}
