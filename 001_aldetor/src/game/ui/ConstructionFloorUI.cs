@@ -83,6 +83,8 @@ namespace aldetor.game.ui {
       }
 
       System.DateTime now = System.DateTime.UtcNow;
+      // the research message moves this construction floor up to the next floor id
+      int claimedFloorId = floorId;
 
       double remainingCredits = CurrencyManager.Instance.Credits - cost;
 
@@ -105,14 +107,14 @@ namespace aldetor.game.ui {
 
       var message = new FloorClaimMessage ();
       message.towerId = balancing.Id;
-      message.floorId = floorId;
+      message.floorId = claimedFloorId;
 
       if (TowerContext.Instance != null) {
         TowerContext.Instance.EventBus.Notify (message);
       }
 
       var fbm = FBManager.Instance;
-      fbm.TrackEvent ("claim_floor_" + balancing.Id + "_" + floorId);
+      fbm.TrackEvent ("claim_floor_" + balancing.Id + "_" + claimedFloorId);
     }
 
     public bool DoSanityCheck (ISanityCheckLogger _log) {

@@ -322,10 +322,9 @@ public class FloorUI : Poolable, ISanityCheck {
 		FloorBalancing floorBalancing = balancing.GetFloor(floorId);
 
 		FloorBalancingEntry entry = floorBalancing.GetBalancing(floorLevel + 1);
-		
-		double cost = entry.Cost;
 
-		if(floorLevel < balancing.MaxFloorLevel && CurrencyManager.Instance.Credits >= cost) {
+		if(floorLevel < balancing.MaxFloorLevel && CurrencyManager.Instance.Credits >= entry.Cost) {
+			double cost = entry.Cost;
 
 			DateTime currentTime = DateTime.UtcNow;
 			double newBalance = CurrencyManager.Instance.Credits - cost;

@@ -219,6 +219,8 @@ namespace aldetor.ui.screens
                 CurrentProduction.SetText(NumberFormatUtil.DoubleToFormatedString(currentFloorBalacing.ProductionRate));
                 CurrentSpeed.SetText(NumberFormatUtil.DoubleToFormatedString(currentFloorBalacing.ProductionTime));
 
+                ProductionIncrease.gameObject.SetActive(level < config.balancing.MaxFloorLevel);
+                CurrentSpeedIncrease.gameObject.SetActive(level < config.balancing.MaxFloorLevel);
                 if (level < config.balancing.MaxFloorLevel)
                 {
                     FloorBalancingEntry nextFloorBalancing = floorBalacing.GetBalancing(level + 1);
