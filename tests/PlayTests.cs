@@ -64,6 +64,40 @@ namespace aldetor.tests
             Tap("OkButton");
             Tap("CloseButton");
         }
+
+        /// <summary>
+        /// Leaves the app as Android does and starts it again over the same data folder.
+        /// </summary>
+        protected static void Restart()
+        {
+            EngineLoop.SetPaused(true);
+            Boot();
+            Assert.True(EngineLoop.RunUntil(() => TowerContext.Instance != null, 5f));
+        }
+
+        protected static TowersTower Tower
+        {
+            get { return TransactionDBManager.Instance.Towers.GetTower("Tower_01"); }
+        }
+
+        /// <summary>
+        /// What the stand-ins print while the action runs.
+        /// </summary>
+        protected static string Printed(System.Action _action)
+        {
+            TextWriter stdout = System.Console.Out;
+            StringWriter text = new StringWriter();
+            System.Console.SetOut(text);
+            try
+            {
+                _action();
+            }
+            finally
+            {
+                System.Console.SetOut(stdout);
+            }
+            return text.ToString();
+        }
     }
 
     public class StartTests : PlayTest

@@ -24,7 +24,7 @@ namespace aldetor.tests
         {
             StartWithShip();
             Tap("upgrade_1");
-            Assert.Equal(1, tower.GetFloor(1).Level);
+            Assert.Equal(1, Tower.GetFloor(1).Level);
 
             // levels 2 to 10 cost 4900
             CurrencyManager.Instance.AddCredits(4950);
@@ -43,8 +43,8 @@ namespace aldetor.tests
             Tap("upgrade_1");
             Assert.Equal(50, CurrencyManager.Instance.Credits);
 
-            restart();
-            Assert.Equal(10, tower.GetFloor(1).Level);
+            Restart();
+            Assert.Equal(10, Tower.GetFloor(1).Level);
             Assert.Equal(50, CurrencyManager.Instance.Credits);
             Assert.Contains("Level=\"10\"  (upgrade_1)  (hangar_1)  MaxLevel=\"Max level\"", Phone.Describe());
             // the floor screen at the max level: no increase to a next level
@@ -57,11 +57,11 @@ namespace aldetor.tests
         {
             StartWithShip();
             Tap("claim_2");
-            Assert.False(tower.GetFloor(2).IsClaimed);
+            Assert.False(Tower.GetFloor(2).IsClaimed);
 
             CurrencyManager.Instance.AddCredits(60);
-            Assert.Contains("FB.LogAppEvent(claim_floor_Tower_01_2,", printed(() => Tap("claim_2")));
-            TowersTowerFloor floor = tower.GetFloor(2);
+            Assert.Contains("FB.LogAppEvent(claim_floor_Tower_01_2,", Printed(() => Tap("claim_2")));
+            TowersTowerFloor floor = Tower.GetFloor(2);
             Assert.True(floor.IsClaimed && floor.Level == 1 && floor.ResearchLevel == 10);
             Assert.Equal(10, CurrencyManager.Instance.Credits);
             string screen = Phone.Describe();
@@ -73,7 +73,7 @@ namespace aldetor.tests
             Assert.Equal(0, CurrencyManager.Instance.Credits);
             Assert.DoesNotContain("claim_", Phone.Describe());
 
-            restart();
+            Restart();
             screen = Phone.Describe();
             Assert.Contains("(upgrade_3)", screen);
             Assert.DoesNotContain("Under construction", screen);
@@ -118,7 +118,7 @@ namespace aldetor.tests
             Tap("buy_1");
             Assert.StartsWith("NewShipScreen", TopScreen);
             Assert.Equal(0, CurrencyManager.Instance.Credits);
-            Assert.True(tower.GetFloor(1).HasBoughtShip(1));
+            Assert.True(Tower.GetFloor(1).HasBoughtShip(1));
             Tap("OkButton");
             Tap("CloseButton");
             Tap("ship_1_1");
@@ -141,7 +141,7 @@ namespace aldetor.tests
             Tap("AcceptAButton");
             Assert.StartsWith("CrewMemberListScreen", TopScreen);
             Assert.Equal(0, CurrencyManager.Instance.Credits);
-            Assert.Equal(a.Id, tower.GetFloor(1).GetAssignedCrewMember(0, 0));
+            Assert.Equal(a.Id, Tower.GetFloor(1).GetAssignedCrewMember(0, 0));
             Assert.Contains("CrewCount=\"Crew 1\"", Phone.Describe());
             Tap("CloseButton");
 
@@ -155,15 +155,15 @@ namespace aldetor.tests
             Tap("RerollButton");
             EngineLoop.Run(2f);
             Tap("AcceptBButton");
-            Assert.Equal(b.Id, tower.GetFloor(1).GetAssignedCrewMember(0, 1));
+            Assert.Equal(b.Id, Tower.GetFloor(1).GetAssignedCrewMember(0, 1));
             Assert.Equal(credits - 100, TransactionDBManager.Instance.Inventory.currencies.Credits);
             Assert.Equal(1, GetField(TransactionDBManager.Instance.Statistics.ads, "rewardedAds"));
 
             Tap("ResignButton");
-            Assert.Null(tower.GetFloor(1).GetAssignedCrewMember(0, 1));
+            Assert.Null(Tower.GetFloor(1).GetAssignedCrewMember(0, 1));
             Tap("member_0_0");
             Tap("AssignButton");
-            Assert.Equal(b.Id, tower.GetFloor(1).GetAssignedCrewMember(0, 1));
+            Assert.Equal(b.Id, Tower.GetFloor(1).GetAssignedCrewMember(0, 1));
 
             Tap("CloseButton");
             Tap("CloseButton");
@@ -176,9 +176,9 @@ namespace aldetor.tests
             EngineLoop.Run(10f);
             Assert.True(CurrencyManager.Instance.Credits > credits);
 
-            restart();
-            Assert.Equal(2, tower.Crew.Count);
-            Assert.Equal(new[] { a.Id, b.Id }, new[] { 0, 1 }.Select(slot => tower.GetFloor(1).GetAssignedCrewMember(0, slot)));
+            Restart();
+            Assert.Equal(2, Tower.Crew.Count);
+            Assert.Equal(new[] { a.Id, b.Id }, new[] { 0, 1 }.Select(slot => Tower.GetFloor(1).GetAssignedCrewMember(0, slot)));
         }
 
         [Fact]
@@ -204,37 +204,6 @@ namespace aldetor.tests
         {
             List<TowersTowerCrewMemberPerk> perks = new List<TowersTowerCrewMemberPerk> { new TowersTowerCrewMemberPerk(_type1, _value1), new TowersTowerCrewMemberPerk(_type2, _value2) };
             return new TowersTowerCrewMember(_name, "human_f", 2, 50, perks);
-        }
-
-        private static TowersTower tower
-        {
-            get { return TransactionDBManager.Instance.Towers.GetTower("Tower_01"); }
-        }
-
-        private static void restart()
-        {
-            EngineLoop.SetPaused(true);
-            Boot();
-            Assert.True(EngineLoop.RunUntil(() => TowerContext.Instance != null, 5f));
-        }
-
-        /// <summary>
-        /// What the stand-ins print while the action runs.
-        /// </summary>
-        private static string printed(Action _action)
-        {
-            TextWriter stdout = Console.Out;
-            StringWriter text = new StringWriter();
-            Console.SetOut(text);
-            try
-            {
-                _action();
-            }
-            finally
-            {
-                Console.SetOut(stdout);
-            }
-            return text.ToString();
         }
 
         private static FlyingShipUI ship(string _id)

@@ -20,6 +20,8 @@
  * AnimationClip or AudioClip; abstract types stay null), a null [Serializable] object a fresh one,
  * a null list an empty one, a null string "", and an empty [UUID] string a new unique id.
  * Loaded objects are assets: they never get lifecycle messages; Instantiate makes scene copies.
+ * In a field typed Object, "path:Type" is that component of the prefab (Unity keeps the component
+ * itself there, as in the tutorial commands' object lists).
  */
 using System;
 using System.Collections.Generic;
@@ -361,6 +363,12 @@ namespace UnityEngine
             }
             if (reference[0] != '#')
             {
+                int colon = reference.LastIndexOf(':');
+                Type component = colon > 0 ? TypeResolver.Find(reference.Substring(colon + 1)) : null;
+                if (component != null && type.IsAssignableFrom(component))
+                {
+                    return Resources.Load(reference.Substring(0, colon), component);
+                }
                 return Resources.Load(reference, type);
             }
             if (ReferenceEquals(context.root, null))
