@@ -38,15 +38,28 @@ namespace aldetor.example
         /// </summary>
         public static bool Tap(string _id)
         {
+            Button button = Find(_id);
+            if (button == null)
+            {
+                return false;
+            }
+            button.onClick.Invoke();
+            return true;
+        }
+
+        /// <summary>
+        /// The first visible button with this id, or null.
+        /// </summary>
+        public static Button Find(string _id)
+        {
             foreach (Button button in Buttons())
             {
                 if (IdOf(button) == _id)
                 {
-                    button.onClick.Invoke();
-                    return true;
+                    return button;
                 }
             }
-            return false;
+            return null;
         }
 
         public static List<Button> Buttons()

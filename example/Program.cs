@@ -2,6 +2,7 @@
 // part only: it starts the game-server stand-in, builds the boot scene, runs the frame loop and
 // reads the player's lines from standard input, printing after each what the phone shows:
 //   tap ID        tap the visible button with that id
+//   hold ID SECONDS  hold a finger on that button, then lift it (a tap)
 //   back          the back key
 //   pause, resume leave the app and come back
 //   wait SECONDS  let time pass
@@ -16,6 +17,7 @@ using System.Threading;
 using aldetor.brabemex;
 using stubs.server;
 using UnityEngine;
+using UnityEngine.UI;
 
 namespace aldetor.example
 {
@@ -74,6 +76,17 @@ namespace aldetor.example
                     {
                         return false;
                     }
+                    break;
+                case "hold":
+                    Button held = words.Length == 3 ? Phone.Find(words[1]) : null;
+                    if (held == null || !float.TryParse(words[2], NumberStyles.Float, CultureInfo.InvariantCulture, out seconds))
+                    {
+                        return false;
+                    }
+                    held.SetPressed(true);
+                    run(seconds);
+                    held.SetPressed(false);
+                    held.onClick.Invoke();
                     break;
                 case "back":
                     EngineLoop.PressKey(KeyCode.Escape);

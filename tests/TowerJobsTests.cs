@@ -13,6 +13,7 @@ using aldetor.transactions;
 using aldetor.transactions.db;
 using aldetor.ui;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 namespace aldetor.tests
@@ -50,6 +51,37 @@ namespace aldetor.tests
             // the floor screen at the max level: no increase to a next level
             Tap("hangar_1");
             Assert.Contains("Production=\"Production 110\"  Time=\"Time 3 s\"", Phone.Describe());
+        }
+
+        [Fact]
+        public void HoldingTheUpgradeButtonUpgradesLevelAfterLevelWhileTheCreditsLast()
+        {
+            StartWithShip();
+            // levels 2 to 5 cost 150
+            CurrencyManager.Instance.AddCredits(150);
+            Button upgrade = Phone.Find("upgrade_1");
+            upgrade.SetPressed(true);
+            EngineLoop.Run(0.4f);
+            Assert.Equal(1, Tower.GetFloor(1).Level);
+            EngineLoop.Run(2f);
+            upgrade.SetPressed(false);
+            Assert.Equal(5, Tower.GetFloor(1).Level);
+            Assert.Equal(0, CurrencyManager.Instance.Credits);
+        }
+
+        [Fact]
+        public void InTheInfoGroupAFloorShowsThatAShipLacksAPilotElseItsIncome()
+        {
+            StartWithShip();
+            TransactionDBManager.Instance.Statistics.meta.SetABGroup("gameplay_v02_info_ui");
+            Restart();
+            Assert.Contains("Level=\"1\"  NoPilot=\"A ship has no pilot\"  (upgrade_1)", Phone.Describe());
+
+            TowersTowerCrewMember pilot = member("X", CrewMemberPerkTypes.ExtraLootChance, 0.1f, CrewMemberPerkTypes.ExtraLootChance, 0.1f);
+            Apply(new AddCrewMemberTransaction_v2("Tower_01", false, pilot), new AssignCrewMemberTransaction("Tower_01", 1, 0, 0, pilot.Id));
+            CurrencyManager.Instance.AddCredits(10);
+            Tap("upgrade_1");
+            Assert.Contains("Level=\"2\"  Income=\"2 /s\"  (upgrade_1)", Phone.Describe());
         }
 
         [Fact]

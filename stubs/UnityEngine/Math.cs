@@ -1,6 +1,7 @@
 /*
  * Stand-in for the Unity engine's math types (plain, no rendering): Vector2, Vector3, Quaternion,
- * Rect, Mathf and Random, with the members the project uses. Random is seeded, so runs repeat.
+ * Rect, Mathf and Random, with the members the project uses. Random draws other numbers on each
+ * start, as on a phone; EngineLoop.Reset seeds it fixed, so tests repeat.
  */
 using System;
 using System.Globalization;
@@ -196,7 +197,7 @@ namespace UnityEngine
     public static class Random
     {
         private const int Seed = 12345;
-        private static System.Random generator = new System.Random(Seed);
+        private static System.Random generator = new System.Random();
 
         internal static void ResetSeed()
         {

@@ -2,7 +2,7 @@
  * Stand-in for the Unity engine's UI (plain, no rendering, no layout): Sprite, CanvasGroup,
  * CanvasRenderer and GUIStyle, and in UnityEngine.UI the Graphic/Image/Text, Selectable/Button
  * and ScrollRect components as holders of their values. A tap is the host invoking a Button's
- * onClick.
+ * onClick; a held finger is the host's SetPressed, which IsPressed answers.
  */
 using System;
 using UnityEngine.EventSystems;
@@ -161,10 +161,17 @@ namespace UnityEngine.UI
             }
         }
 
-        /// <summary>No pointer is ever held down on the stand-in.</summary>
+        private bool isPointerDown;
+
+        /// <summary>The host's finger goes down on this part (true) or lifts off it (false).</summary>
+        public void SetPressed(bool pressed)
+        {
+            isPointerDown = pressed;
+        }
+
         public bool IsPressed()
         {
-            return false;
+            return isPointerDown;
         }
     }
 
