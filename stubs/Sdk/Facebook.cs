@@ -14,15 +14,11 @@ namespace Facebook.Unity
 {
     public delegate void InitDelegate();
 
-    public delegate void HideUnityDelegate(bool isUnityShown);
-
     public delegate void FacebookDelegate<T>(T result) where T : IResult;
 
     public enum HttpMethod
     {
-        GET,
-        POST,
-        DELETE
+        POST
     }
 
     public interface IResult
@@ -56,7 +52,7 @@ namespace Facebook.Unity
             get { return "0"; }
         }
 
-        public static void Init(InitDelegate onInitComplete = null, HideUnityDelegate onHideUnity = null, string authResponse = null)
+        public static void Init(InitDelegate onInitComplete)
         {
             print("Init()");
             isInitialized = true;
@@ -77,7 +73,7 @@ namespace Facebook.Unity
             print("LogAppEvent(" + logEvent + ", " + _value + ", " + describe(parameters) + ")");
         }
 
-        public static void API(string query, HttpMethod method, FacebookDelegate<IGraphResult> callback = null, IDictionary<string, string> formData = null)
+        public static void API(string query, HttpMethod method, FacebookDelegate<IGraphResult> callback, IDictionary<string, string> formData)
         {
             print("API(" + query + ", " + method + ", " + describe(formData) + ")");
             if (callback != null)

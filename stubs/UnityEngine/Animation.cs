@@ -3,7 +3,6 @@
  * played clip takes its length in loop time. A clip is found by name in the component's clips,
  * else among all live AnimationClip objects, else it counts as 0 seconds long.
  */
-using System.Collections;
 using System.Collections.Generic;
 using UnityEngine.Serialization;
 
@@ -25,29 +24,22 @@ namespace UnityEngine
 
     public sealed class AnimationState
     {
-        private readonly string stateName;
         private readonly AnimationClip stateClip;
 
-        internal AnimationState(string name, AnimationClip clip)
+        internal AnimationState(AnimationClip clip)
         {
-            stateName = name;
             stateClip = clip;
-        }
-
-        public string name
-        {
-            get { return stateName; }
         }
 
         public float time { get; set; }
 
-        public float length
+        internal float length
         {
             get { return Object.IsNullOrDestroyed(stateClip) ? 0f : stateClip.length; }
         }
     }
 
-    public sealed class Animation : Behaviour, IEnumerable
+    public sealed class Animation : Behaviour
     {
         [SerializeField, FormerlySerializedAs("clip")]
         private AnimationClip m_Clip;
@@ -115,11 +107,6 @@ namespace UnityEngine
             }
         }
 
-        public IEnumerator GetEnumerator()
-        {
-            return new List<AnimationState>(states.Values).GetEnumerator();
-        }
-
         private void Update()
         {
             if (playing && current != null)
@@ -139,7 +126,7 @@ namespace UnityEngine
             AnimationState state;
             if (!states.TryGetValue(name, out state))
             {
-                state = new AnimationState(name, findClip(name));
+                state = new AnimationState(findClip(name));
                 states[name] = state;
             }
             return state;

@@ -31,12 +31,6 @@ namespace UnityEngine
         public delegate void AdvertisingIdentifierCallback(string advertisingId, bool trackingEnabled, string errorMsg);
 
         private const string AdvertisingIdFile = "advertising_id";
-        private static int frameRate = -1;
-
-        internal static void ResetState()
-        {
-            frameRate = -1;
-        }
 
         /// <summary>PERSISTENT_DATA_PATH (read at each access), else "data" under the current
         /// directory; the folder is created when missing.</summary>
@@ -74,16 +68,7 @@ namespace UnityEngine
             get { return SystemLanguage.English; }
         }
 
-        public static bool isEditor
-        {
-            get { return false; }
-        }
-
-        public static int targetFrameRate
-        {
-            get { return frameRate; }
-            set { frameRate = value; }
-        }
+        public static int targetFrameRate { get; set; } = -1;
 
         public static void OpenURL(string url)
         {
@@ -131,16 +116,6 @@ namespace UnityEngine
             get { return 320f; }
         }
 
-        public static int width
-        {
-            get { return 1080; }
-        }
-
-        public static int height
-        {
-            get { return 1920; }
-        }
-
         public static int sleepTimeout { get; set; } = SleepTimeout.SystemSetting;
     }
 
@@ -149,27 +124,7 @@ namespace UnityEngine
     {
         public static float deltaTime
         {
-            get { return EngineLoop.deltaTime; }
-        }
-
-        public static float unscaledDeltaTime
-        {
-            get { return EngineLoop.deltaTime; }
-        }
-
-        public static float time
-        {
-            get { return (float)EngineLoop.time; }
-        }
-
-        public static float realtimeSinceStartup
-        {
-            get { return (float)EngineLoop.time; }
-        }
-
-        public static int frameCount
-        {
-            get { return EngineLoop.frameCount; }
+            get { return EngineLoop.FrameTime; }
         }
     }
 
@@ -179,11 +134,6 @@ namespace UnityEngine
         public static void Log(object message)
         {
             Console.WriteLine(message);
-        }
-
-        public static void Log(object message, Object context)
-        {
-            Log(message);
         }
 
         public static void LogWarning(object message)
@@ -196,32 +146,22 @@ namespace UnityEngine
             LogWarning(message);
         }
 
-        public static void LogError(object message)
+        internal static void LogError(object message)
         {
             Console.WriteLine("Error: " + message);
         }
 
-        public static void LogError(object message, Object context)
-        {
-            LogError(message);
-        }
-
-        public static void LogException(Exception exception)
+        internal static void LogException(Exception exception)
         {
             Console.WriteLine("Exception: " + exception);
         }
-
-        public static void LogException(Exception exception, Object context)
-        {
-            LogException(exception);
-        }
     }
 
-    public class AndroidJavaObject : IDisposable
+    public class AndroidJavaClass
     {
-        protected readonly string className;
+        private readonly string className;
 
-        public AndroidJavaObject(string className)
+        public AndroidJavaClass(string className)
         {
             this.className = className;
         }
@@ -231,17 +171,6 @@ namespace UnityEngine
         {
             string arguments = args == null ? string.Empty : string.Join(", ", args);
             Console.WriteLine("AndroidJavaClass " + className + "." + methodName + "(" + arguments + ")");
-        }
-
-        public void Dispose()
-        {
-        }
-    }
-
-    public class AndroidJavaClass : AndroidJavaObject
-    {
-        public AndroidJavaClass(string className) : base(className)
-        {
         }
     }
 }

@@ -13,32 +13,19 @@ namespace UnityEngine
     {
     }
 
-    [AttributeUsage(AttributeTargets.Field, Inherited = true, AllowMultiple = false)]
-    public abstract class PropertyAttribute : Attribute
-    {
-    }
-
     [AttributeUsage(AttributeTargets.Field, Inherited = true, AllowMultiple = true)]
-    public class HeaderAttribute : PropertyAttribute
+    public class HeaderAttribute : Attribute
     {
-        public readonly string header;
-
         public HeaderAttribute(string header)
         {
-            this.header = header;
         }
     }
 
     [AttributeUsage(AttributeTargets.Field, Inherited = true, AllowMultiple = false)]
-    public sealed class RangeAttribute : PropertyAttribute
+    public sealed class RangeAttribute : Attribute
     {
-        public readonly float min;
-        public readonly float max;
-
         public RangeAttribute(float min, float max)
         {
-            this.min = min;
-            this.max = max;
         }
     }
 
@@ -51,11 +38,8 @@ namespace UnityEngine
     [AttributeUsage(AttributeTargets.Method, AllowMultiple = true)]
     public sealed class ContextMenu : Attribute
     {
-        public readonly string menuItem;
-
         public ContextMenu(string itemName)
         {
-            menuItem = itemName;
         }
     }
 
@@ -71,17 +55,12 @@ namespace UnityEngine.Serialization
     [AttributeUsage(AttributeTargets.Field, AllowMultiple = true, Inherited = false)]
     public class FormerlySerializedAsAttribute : Attribute
     {
-        private readonly string formerName;
-
         public FormerlySerializedAsAttribute(string oldName)
         {
-            formerName = oldName;
+            this.oldName = oldName;
         }
 
-        public string oldName
-        {
-            get { return formerName; }
-        }
+        internal string oldName { get; }
     }
 }
 
@@ -90,12 +69,5 @@ namespace UnityEngine.Assertions
     /// <summary>The namespace is imported by the project; no assertion is called.</summary>
     public static class Assert
     {
-        public static void IsTrue(bool condition)
-        {
-            if (!condition)
-            {
-                Debug.LogError("Assertion failed");
-            }
-        }
     }
 }

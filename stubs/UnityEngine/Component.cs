@@ -1,10 +1,8 @@
 /*
  * Stand-in for the Unity engine's Component, Behaviour and MonoBehaviour (plain, no rendering):
- * the link to the GameObject, the enabled flag and coroutines. The lifecycle messages (Awake,
- * OnEnable, Start, Update, ...) are sent by EngineLoop.
+ * the link to the GameObject and the enabled flag. The lifecycle messages (Awake, OnEnable,
+ * Start, Update, ...) are sent by EngineLoop, which runs a Start that yields as a coroutine.
  */
-using System;
-using System.Collections;
 using UnityEngine.Serialization;
 
 namespace UnityEngine
@@ -56,11 +54,6 @@ namespace UnityEngine
             return ReferenceEquals(owner, null) ? default(T) : owner.GetComponent<T>();
         }
 
-        public Component GetComponent(Type type)
-        {
-            return ReferenceEquals(owner, null) ? null : owner.GetComponent(type);
-        }
-
         public T[] GetComponents<T>()
         {
             return ReferenceEquals(owner, null) ? new T[0] : owner.GetComponents<T>();
@@ -68,7 +61,8 @@ namespace UnityEngine
 
         public T GetComponentInChildren<T>()
         {
-            return ReferenceEquals(owner, null) ? default(T) : owner.GetComponentInChildren<T>();
+            T[] all = GetComponentsInChildren<T>(false);
+            return all.Length > 0 ? all[0] : default(T);
         }
 
         public T[] GetComponentsInChildren<T>(bool includeInactive = false)
@@ -102,34 +96,5 @@ namespace UnityEngine
 
     public class MonoBehaviour : Behaviour
     {
-        /// <summary>Runs the routine at once up to its first yield; the loop resumes it later.
-        /// The GameObject must be active, as in Unity.</summary>
-        public Coroutine StartCoroutine(IEnumerator routine)
-        {
-            if (routine == null)
-            {
-                Debug.LogError("StartCoroutine: routine is null");
-                return null;
-            }
-            if (destroyed || ReferenceEquals(gameObject, null) || !gameObject.isScene || !gameObject.activeInHierarchy)
-            {
-                Debug.LogError("Coroutine couldn't be started because the game object '" + name + "' is inactive!");
-                return null;
-            }
-            return CoroutineScheduler.Start(this, routine);
-        }
-
-        public void StopCoroutine(Coroutine routine)
-        {
-            if (routine != null && routine.owner == this)
-            {
-                CoroutineScheduler.Stop(routine);
-            }
-        }
-
-        public void StopAllCoroutines()
-        {
-            CoroutineScheduler.StopAll(this);
-        }
     }
 }

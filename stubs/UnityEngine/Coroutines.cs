@@ -1,9 +1,9 @@
 /*
  * Stand-in for the Unity engine's coroutines and yield instructions (plain, no rendering). A
  * coroutine runs at once up to its first yield; EngineLoop resumes it after Update (null,
- * WaitForSeconds, CustomYieldInstruction such as WaitUntil/WaitForSecondsRealtime/WWW,
- * AsyncOperation, another Coroutine) or at the end of the frame (WaitForEndOfFrame). A yielded
- * IEnumerator runs nested, to completion, before its parent goes on.
+ * CustomYieldInstruction such as WaitUntil/WaitForSecondsRealtime, AsyncOperation) or at the end
+ * of the frame (WaitForEndOfFrame). A yielded IEnumerator runs nested, to completion, before its
+ * parent goes on.
  */
 using System;
 using System.Collections;
@@ -11,19 +11,13 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public class YieldInstruction
-    {
-    }
-
-    public sealed class Coroutine : YieldInstruction
+    internal sealed class Coroutine
     {
         internal enum Wait
         {
             None,
             NextFrame,
-            Seconds,
             Custom,
-            OtherCoroutine,
             Async,
             EndOfFrame
         }
@@ -34,7 +28,6 @@ namespace UnityEngine
         internal Wait wait;
         internal object waitObject;
         internal int waitFrame;
-        internal double resumeTime;
 
         internal Coroutine(MonoBehaviour owner, IEnumerator routine)
         {
@@ -43,42 +36,18 @@ namespace UnityEngine
         }
     }
 
-    public sealed class WaitForSeconds : YieldInstruction
-    {
-        internal readonly float seconds;
-
-        public WaitForSeconds(float seconds)
-        {
-            this.seconds = seconds;
-        }
-    }
-
-    public sealed class WaitForEndOfFrame : YieldInstruction
+    public sealed class WaitForEndOfFrame
     {
     }
 
-    public class AsyncOperation : YieldInstruction
+    public class AsyncOperation
     {
-        public bool isDone { get; internal set; }
+        internal bool isDone { get; set; }
     }
 
-    public abstract class CustomYieldInstruction : IEnumerator
+    public abstract class CustomYieldInstruction
     {
-        public abstract bool keepWaiting { get; }
-
-        public object Current
-        {
-            get { return null; }
-        }
-
-        public bool MoveNext()
-        {
-            return keepWaiting;
-        }
-
-        public virtual void Reset()
-        {
-        }
+        internal abstract bool keepWaiting { get; }
     }
 
     public sealed class WaitUntil : CustomYieldInstruction
@@ -90,7 +59,7 @@ namespace UnityEngine
             this.predicate = predicate;
         }
 
-        public override bool keepWaiting
+        internal override bool keepWaiting
         {
             get { return !predicate(); }
         }
@@ -106,7 +75,7 @@ namespace UnityEngine
             until = EngineLoop.time + time;
         }
 
-        public override bool keepWaiting
+        internal override bool keepWaiting
         {
             get { return EngineLoop.time < until - 1e-6; }
         }
@@ -116,17 +85,11 @@ namespace UnityEngine
     {
         private static readonly List<Coroutine> running = new List<Coroutine>();
 
-        internal static Coroutine Start(MonoBehaviour owner, IEnumerator routine)
+        internal static void Start(MonoBehaviour owner, IEnumerator routine)
         {
             Coroutine coroutine = new Coroutine(owner, routine);
             running.Add(coroutine);
             step(coroutine);
-            return coroutine;
-        }
-
-        internal static void Stop(Coroutine coroutine)
-        {
-            coroutine.finished = true;
         }
 
         internal static void StopAll(MonoBehaviour owner)
@@ -203,12 +166,8 @@ namespace UnityEngine
                 {
                     case Coroutine.Wait.NextFrame:
                         return frame > coroutine.waitFrame;
-                    case Coroutine.Wait.Seconds:
-                        return frame > coroutine.waitFrame && EngineLoop.time >= coroutine.resumeTime - 1e-6;
                     case Coroutine.Wait.Custom:
                         return frame > coroutine.waitFrame && !((CustomYieldInstruction)coroutine.waitObject).keepWaiting;
-                    case Coroutine.Wait.OtherCoroutine:
-                        return ((Coroutine)coroutine.waitObject).finished;
                     case Coroutine.Wait.Async:
                         return ((AsyncOperation)coroutine.waitObject).isDone;
                     default:
@@ -217,7 +176,7 @@ namespace UnityEngine
             }
             catch (Exception e)
             {
-                Debug.LogException(e, coroutine.owner);
+                Debug.LogException(e);
                 coroutine.finished = true;
                 return false;
             }
@@ -255,7 +214,7 @@ namespace UnityEngine
             }
             catch (Exception e)
             {
-                Debug.LogException(e, coroutine.owner);
+                Debug.LogException(e);
                 coroutine.finished = true;
             }
         }
@@ -280,16 +239,6 @@ namespace UnityEngine
                 coroutine.stack.Push(nested);
                 return false;
             }
-            if (yielded is Coroutine other)
-            {
-                if (other.finished)
-                {
-                    return false;
-                }
-                coroutine.wait = Coroutine.Wait.OtherCoroutine;
-                coroutine.waitObject = other;
-                return true;
-            }
             if (yielded is AsyncOperation operation)
             {
                 if (operation.isDone)
@@ -298,13 +247,6 @@ namespace UnityEngine
                 }
                 coroutine.wait = Coroutine.Wait.Async;
                 coroutine.waitObject = operation;
-                return true;
-            }
-            if (yielded is WaitForSeconds seconds)
-            {
-                coroutine.wait = Coroutine.Wait.Seconds;
-                coroutine.waitFrame = frame;
-                coroutine.resumeTime = EngineLoop.time + seconds.seconds;
                 return true;
             }
             if (yielded is WaitForEndOfFrame)

@@ -28,12 +28,10 @@ namespace UnityEngine
             Destroy
         }
 
-        private const float DefaultFrameTime = 1f / 30f;
+        /// <summary>Length of one frame in loop seconds.</summary>
+        public const float FrameTime = 1f / 30f;
 
-        private static float frameTime = DefaultFrameTime;
-
-        /* time, read by Time */
-        internal static float deltaTime = DefaultFrameTime;
+        /* time, read by the coroutines */
         internal static double time;
         internal static int frameCount;
 
@@ -55,20 +53,6 @@ namespace UnityEngine
         private static bool quitRequested;
 
         /* ---------------------------------------------------------------- host API --- */
-
-        /// <summary>Length of one frame in loop seconds (default 1/30).</summary>
-        public static float FrameTime
-        {
-            get { return frameTime; }
-            set
-            {
-                if (value <= 0f)
-                {
-                    throw new ArgumentOutOfRangeException("value", "FrameTime must be positive");
-                }
-                frameTime = value;
-            }
-        }
 
         /// <summary>Set by Application.Quit(); Run and RunUntil stop when it is set.</summary>
         public static bool QuitRequested
@@ -103,8 +87,7 @@ namespace UnityEngine
             inFrame = true;
             try
             {
-                deltaTime = frameTime;
-                time += frameTime;
+                time += FrameTime;
                 frameCount++;
                 currentKeys = queuedKeys;
                 queuedKeys = new HashSet<KeyCode>();
@@ -172,7 +155,7 @@ namespace UnityEngine
         /// <summary>Runs frames until that much loop time passed or quit was requested.</summary>
         public static void Run(float seconds)
         {
-            int frames = (int)Math.Ceiling(seconds / frameTime - 1e-4);
+            int frames = (int)Math.Ceiling(seconds / FrameTime - 1e-4);
             for (int i = 0; i < frames && !quitRequested; i++)
             {
                 Frame();
@@ -191,7 +174,7 @@ namespace UnityEngine
             while (elapsed < maxSeconds - 1e-4 && !quitRequested)
             {
                 Frame();
-                elapsed += frameTime;
+                elapsed += FrameTime;
                 if (condition())
                 {
                     return true;
@@ -253,10 +236,7 @@ namespace UnityEngine
             Resources.ClearCache();
             Object.ClearRegistry();
             Random.ResetSeed();
-            Application.ResetState();
             Screen.sleepTimeout = SleepTimeout.SystemSetting;
-            frameTime = DefaultFrameTime;
-            deltaTime = DefaultFrameTime;
             time = 0;
             frameCount = 0;
         }
@@ -445,7 +425,7 @@ namespace UnityEngine
                     object result = send(behaviour, messagesOf(behaviour.GetType()).Start);
                     if (result is System.Collections.IEnumerator routine && behaviour is MonoBehaviour mono)
                     {
-                        mono.StartCoroutine(routine);
+                        CoroutineScheduler.Start(mono, routine);
                     }
                 }
             }
@@ -660,7 +640,7 @@ namespace UnityEngine
             }
             catch (Exception e)
             {
-                Debug.LogException(e, target);
+                Debug.LogException(e);
                 return null;
             }
         }

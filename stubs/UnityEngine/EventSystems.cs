@@ -13,18 +13,6 @@ namespace UnityEngine.EventSystems
         {
         }
 
-        protected virtual void OnEnable()
-        {
-        }
-
-        protected virtual void Start()
-        {
-        }
-
-        protected virtual void OnDisable()
-        {
-        }
-
         protected virtual void OnDestroy()
         {
         }
@@ -35,7 +23,7 @@ namespace UnityEngine.EventSystems
         [SerializeField, FormerlySerializedAs("pixelDragThreshold")]
         private int m_DragThreshold = 10;
 
-        public static EventSystem current { get; set; }
+        public static EventSystem current { get; internal set; }
 
         public int pixelDragThreshold
         {
@@ -43,19 +31,17 @@ namespace UnityEngine.EventSystems
             set { m_DragThreshold = value; }
         }
 
-        protected override void OnEnable()
+        private void OnEnable()
         {
-            base.OnEnable();
             current = this;
         }
 
-        protected override void OnDisable()
+        private void OnDisable()
         {
             if (ReferenceEquals(current, this))
             {
                 current = null;
             }
-            base.OnDisable();
         }
     }
 }

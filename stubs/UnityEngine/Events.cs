@@ -10,38 +10,24 @@ namespace UnityEngine.Events
     public delegate void UnityAction();
 
     [Serializable]
-    public abstract class UnityEventBase
+    public class UnityEvent
     {
         private readonly List<UnityAction> listeners = new List<UnityAction>();
 
-        internal List<UnityAction> Listeners
+        public void AddListener(UnityAction call)
         {
-            get { return listeners; }
+            listeners.Add(call);
         }
 
         public void RemoveAllListeners()
         {
             listeners.Clear();
         }
-    }
-
-    [Serializable]
-    public class UnityEvent : UnityEventBase
-    {
-        public void AddListener(UnityAction call)
-        {
-            Listeners.Add(call);
-        }
-
-        public void RemoveListener(UnityAction call)
-        {
-            Listeners.Remove(call);
-        }
 
         /// <summary>Calls the listeners present when Invoke starts.</summary>
         public void Invoke()
         {
-            foreach (UnityAction listener in Listeners.ToArray())
+            foreach (UnityAction listener in listeners.ToArray())
             {
                 listener();
             }

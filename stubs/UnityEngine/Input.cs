@@ -7,7 +7,6 @@ namespace UnityEngine
 {
     public enum KeyCode
     {
-        None = 0,
         Escape = 27,
         C = 99,
         UpArrow = 273,
@@ -22,7 +21,7 @@ namespace UnityEngine
 
     public struct Touch
     {
-        public TouchPhase phase { get; set; }
+        public TouchPhase phase { get; }
     }
 
     public class Input

@@ -35,11 +35,6 @@ namespace UnityEngine
 
         public static string ToJson(object obj)
         {
-            return ToJson(obj, false);
-        }
-
-        public static string ToJson(object obj, bool prettyPrint)
-        {
             if (obj == null)
             {
                 return string.Empty;
@@ -48,7 +43,6 @@ namespace UnityEngine
             {
                 using (JsonTextWriter json = new JsonTextWriter(writer))
                 {
-                    json.Formatting = prettyPrint ? Formatting.Indented : Formatting.None;
                     Serializer.Serialize(json, obj, obj.GetType());
                 }
                 return writer.ToString();

@@ -20,7 +20,7 @@ namespace UnityEngine
         /// <summary>Set once the object is really gone (end of frame after Destroy).</summary>
         internal bool destroyed;
 
-        public Object()
+        protected Object()
         {
             instanceId = ++nextInstanceId;
             liveObjects[instanceId] = this;
@@ -126,34 +126,14 @@ namespace UnityEngine
 
         /* Instantiate */
 
-        public static Object Instantiate(Object original)
-        {
-            return Cloner.Instantiate(original, null, false, false, Vector3.zero, Quaternion.identity);
-        }
-
         public static T Instantiate<T>(T original) where T : Object
         {
-            return (T)Cloner.Instantiate(original, null, false, false, Vector3.zero, Quaternion.identity);
-        }
-
-        public static T Instantiate<T>(T original, Transform parent) where T : Object
-        {
-            return (T)Cloner.Instantiate(original, parent, false, false, Vector3.zero, Quaternion.identity);
-        }
-
-        public static T Instantiate<T>(T original, Transform parent, bool instantiateInWorldSpace) where T : Object
-        {
-            return (T)Cloner.Instantiate(original, parent, instantiateInWorldSpace, false, Vector3.zero, Quaternion.identity);
+            return (T)Cloner.Instantiate(original, false, Vector3.zero, Quaternion.identity);
         }
 
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
         {
-            return (T)Cloner.Instantiate(original, null, false, true, position, rotation);
-        }
-
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object
-        {
-            return (T)Cloner.Instantiate(original, parent, false, true, position, rotation);
+            return (T)Cloner.Instantiate(original, true, position, rotation);
         }
 
         /* Destroy */
@@ -215,17 +195,7 @@ namespace UnityEngine
     {
         public static T CreateInstance<T>() where T : ScriptableObject
         {
-            return (T)CreateInstance(typeof(T));
-        }
-
-        public static ScriptableObject CreateInstance(Type type)
-        {
-            if (type == null || type.IsAbstract || !typeof(ScriptableObject).IsAssignableFrom(type))
-            {
-                Debug.LogError("ScriptableObject.CreateInstance: cannot create " + type);
-                return null;
-            }
-            return (ScriptableObject)CreateInstanceOf(type);
+            return (T)CreateInstanceOf(typeof(T));
         }
     }
 }

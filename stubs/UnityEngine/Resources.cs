@@ -166,9 +166,7 @@ namespace UnityEngine
                 Debug.LogWarning("Resources: " + path + ": cannot make an asset of type " + type.FullName);
                 return null;
             }
-            Object asset = typeof(ScriptableObject).IsAssignableFrom(type)
-                ? ScriptableObject.CreateInstance(type)
-                : (Object)Object.CreateInstanceOf(type);
+            Object asset = (Object)Object.CreateInstanceOf(type);
             asset.name = name;
             cache[path] = asset;
             populate(asset, json, context);
@@ -521,7 +519,7 @@ namespace UnityEngine
             }
             if (typeof(ScriptableObject).IsAssignableFrom(type))
             {
-                ScriptableObject asset = ScriptableObject.CreateInstance(type);
+                ScriptableObject asset = (ScriptableObject)Object.CreateInstanceOf(type);
                 asset.name = name;
                 fillDefaults(asset, null, path, 0, true);
                 return asset;

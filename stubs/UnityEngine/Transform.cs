@@ -1,26 +1,22 @@
 /*
  * Stand-in for the Unity engine's Transform and RectTransform (plain, no rendering): the
  * hierarchy (parent, ordered children) and positions as plain numbers. The world position is the
- * parent's world position plus the local one; rotation and scale are only stored. A
- * RectTransform's anchoredPosition is the x/y of its localPosition, its rect is centred on it.
+ * parent's world position plus the local one; rotation is only stored. A RectTransform's
+ * anchoredPosition is the x/y of its localPosition, its corners are centred on its position.
  */
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using UnityEngine.Serialization;
 
 namespace UnityEngine
 {
-    public class Transform : Component, IEnumerable
+    public class Transform : Component
     {
         [SerializeField, FormerlySerializedAs("localPosition"), FormerlySerializedAs("anchoredPosition")]
         private Vector3 m_LocalPosition;
 
         [SerializeField, FormerlySerializedAs("rotation")]
         private Quaternion m_LocalRotation = Quaternion.identity;
-
-        [SerializeField, FormerlySerializedAs("localScale")]
-        private Vector3 m_LocalScale = new Vector3(1f, 1f, 1f);
 
         private Transform parentTransform;
         private readonly List<Transform> children = new List<Transform>();
@@ -53,23 +49,11 @@ namespace UnityEngine
             set { m_LocalRotation = value; }
         }
 
-        public Vector3 localScale
-        {
-            get { return m_LocalScale; }
-            set { m_LocalScale = value; }
-        }
-
         /* hierarchy */
 
         public Transform parent
         {
             get { return parentTransform; }
-            set { SetParent(value, true); }
-        }
-
-        public void SetParent(Transform newParent)
-        {
-            SetParent(newParent, true);
         }
 
         public void SetParent(Transform newParent, bool worldPositionStays)
@@ -144,11 +128,6 @@ namespace UnityEngine
             return children[index];
         }
 
-        public int GetSiblingIndex()
-        {
-            return ReferenceEquals(parentTransform, null) ? 0 : parentTransform.children.IndexOf(this);
-        }
-
         public void SetSiblingIndex(int index)
         {
             if (ReferenceEquals(parentTransform, null))
@@ -159,21 +138,6 @@ namespace UnityEngine
             siblings.Remove(this);
             index = Math.Max(0, Math.Min(index, siblings.Count));
             siblings.Insert(index, this);
-        }
-
-        public void SetAsFirstSibling()
-        {
-            SetSiblingIndex(0);
-        }
-
-        public void SetAsLastSibling()
-        {
-            SetSiblingIndex(int.MaxValue);
-        }
-
-        public IEnumerator GetEnumerator()
-        {
-            return new List<Transform>(children).GetEnumerator();
         }
     }
 
@@ -208,12 +172,6 @@ namespace UnityEngine
         public Vector2 sizeDelta
         {
             get { return m_SizeDelta; }
-            set { m_SizeDelta = value; }
-        }
-
-        public Rect rect
-        {
-            get { return new Rect(-m_SizeDelta.x / 2f, -m_SizeDelta.y / 2f, m_SizeDelta.x, m_SizeDelta.y); }
         }
 
         public void SetSizeWithCurrentAnchors(Axis axis, float size)

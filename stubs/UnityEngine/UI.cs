@@ -20,28 +20,10 @@ namespace UnityEngine
         [SerializeField, FormerlySerializedAs("alpha")]
         private float m_Alpha = 1f;
 
-        [SerializeField, FormerlySerializedAs("interactable")]
-        private bool m_Interactable = true;
-
-        [SerializeField, FormerlySerializedAs("blocksRaycasts")]
-        private bool m_BlocksRaycasts = true;
-
         public float alpha
         {
             get { return m_Alpha; }
             set { m_Alpha = Mathf.Clamp01(value); }
-        }
-
-        public bool interactable
-        {
-            get { return m_Interactable; }
-            set { m_Interactable = value; }
-        }
-
-        public bool blocksRaycasts
-        {
-            get { return m_BlocksRaycasts; }
-            set { m_BlocksRaycasts = value; }
         }
     }
 
@@ -69,11 +51,7 @@ namespace UnityEngine.UI
         }
     }
 
-    public abstract class MaskableGraphic : Graphic
-    {
-    }
-
-    public class Image : MaskableGraphic
+    public class Image : Graphic
     {
         [SerializeField, FormerlySerializedAs("sprite")]
         private Sprite m_Sprite;
@@ -85,7 +63,7 @@ namespace UnityEngine.UI
         }
     }
 
-    public class Text : MaskableGraphic
+    public class Text : Graphic
     {
         [SerializeField, FormerlySerializedAs("text")]
         private string m_Text = string.Empty;
@@ -116,8 +94,7 @@ namespace UnityEngine.UI
         {
             None,
             ColorTint,
-            SpriteSwap,
-            Animation
+            SpriteSwap
         }
 
         [SerializeField, FormerlySerializedAs("interactable")]
@@ -132,7 +109,6 @@ namespace UnityEngine.UI
         public bool interactable
         {
             get { return m_Interactable; }
-            set { m_Interactable = value; }
         }
 
         public Transition transition
@@ -188,7 +164,6 @@ namespace UnityEngine.UI
         public ButtonClickedEvent onClick
         {
             get { return m_OnClick; }
-            set { m_OnClick = value; }
         }
     }
 

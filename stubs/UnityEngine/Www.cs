@@ -13,35 +13,22 @@ using System.Text;
 
 namespace UnityEngine
 {
+    /// <summary>The form as application/x-www-form-urlencoded text.</summary>
     public class WWWForm
     {
-        private readonly List<KeyValuePair<string, string>> fields = new List<KeyValuePair<string, string>>();
+        internal readonly StringBuilder body = new StringBuilder();
 
         public void AddField(string fieldName, string value)
         {
-            fields.Add(new KeyValuePair<string, string>(fieldName, value ?? string.Empty));
-        }
-
-        /// <summary>The form as application/x-www-form-urlencoded UTF-8 bytes.</summary>
-        public byte[] data
-        {
-            get
+            if (body.Length > 0)
             {
-                StringBuilder body = new StringBuilder();
-                foreach (KeyValuePair<string, string> pair in fields)
-                {
-                    if (body.Length > 0)
-                    {
-                        body.Append('&');
-                    }
-                    body.Append(Uri.EscapeDataString(pair.Key)).Append('=').Append(Uri.EscapeDataString(pair.Value));
-                }
-                return Encoding.UTF8.GetBytes(body.ToString());
+                body.Append('&');
             }
+            body.Append(Uri.EscapeDataString(fieldName)).Append('=').Append(Uri.EscapeDataString(value ?? string.Empty));
         }
     }
 
-    public class WWW : CustomYieldInstruction, IDisposable
+    public class WWW
     {
         private const string FormContentType = "application/x-www-form-urlencoded";
         // No proxy: the game server stand-in is local.
@@ -52,7 +39,6 @@ namespace UnityEngine
 
         private readonly Dictionary<string, string> headers = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
         private byte[] body = new byte[0];
-        private string errorText;
 
         public WWW(string url)
         {
@@ -61,7 +47,7 @@ namespace UnityEngine
 
         public WWW(string url, WWWForm form)
         {
-            send(url, form == null ? null : form.data);
+            send(url, form == null ? null : Encoding.UTF8.GetBytes(form.body.ToString()));
         }
 
         public WWW(string url, byte[] postData)
@@ -74,25 +60,9 @@ namespace UnityEngine
             get { return true; }
         }
 
-        public override bool keepWaiting
-        {
-            get { return !isDone; }
-        }
-
         public string text
         {
             get { return Encoding.UTF8.GetString(body); }
-        }
-
-        public byte[] bytes
-        {
-            get { return body; }
-        }
-
-        /// <summary>Null on success; the reason on an HTTP error status or a failed connection.</summary>
-        public string error
-        {
-            get { return errorText; }
         }
 
         public Dictionary<string, string> responseHeaders
@@ -104,10 +74,6 @@ namespace UnityEngine
         public static string EscapeURL(string s)
         {
             return System.Web.HttpUtility.UrlEncode(s, Encoding.UTF8);
-        }
-
-        public void Dispose()
-        {
         }
 
         private void send(string url, byte[] postData)
@@ -136,19 +102,13 @@ namespace UnityEngine
                     {
                         headers[header.Key] = string.Join(", ", header.Value);
                     }
-                    int status = (int)response.StatusCode;
-                    headers["STATUS"] = "HTTP/" + response.Version.ToString(2) + " " + status + " " + response.ReasonPhrase;
-                    if (status >= 400)
-                    {
-                        errorText = status + " " + response.ReasonPhrase;
-                    }
+                    headers["STATUS"] = "HTTP/" + response.Version.ToString(2) + " " + (int)response.StatusCode + " " + response.ReasonPhrase;
                 }
             }
-            catch (Exception e)
+            catch (Exception)
             {
                 body = new byte[0];
                 headers.Clear();
-                errorText = e.Message;
             }
         }
     }
