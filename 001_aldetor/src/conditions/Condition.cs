@@ -1,8 +1,3 @@
-/*
- * One test of the game's state: a number read from the database or the credit balance, compared
- * with a value, or (InABGroup) whether the player is in the named A/B group. Towers are summed
- * (ships, crew) or their highest value taken (highest floor, level of a floor).
- */
 using System;
 using System.Collections.Generic;
 using aldetor.game;

@@ -1,8 +1,3 @@
-/*
- * A list of conditions that holds when every condition holds (an empty list always holds). The
- * balancing data gives it as JSON; the tutorial commands embed it in their data blobs through
- * Serialize and Deserialize.
- */
 using System;
 using System.Collections.Generic;
 using aldetor.util;

@@ -1,9 +1,6 @@
-/*
- * The values of the game's state that a Condition can test. The numbers are stored in the
- * balancing data and in the tutorial command blobs, so new kinds go at the end.
- */
 namespace aldetor.conditions {
 
+	// the balancing data and the command blobs store these as numbers: add new kinds at the end
 	public enum ConditionType {
 		Credits,
 		HighestFloor,

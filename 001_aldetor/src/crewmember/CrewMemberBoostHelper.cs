@@ -1,7 +1,3 @@
-/*
- * The effect of the crew on one ship: the sum of one perk's values over the crew members assigned
- * to that ship, read from the save state.
- */
 namespace aldetor.crewmember {
 	using System.Collections.Generic;
 	using aldetor.transactions.db;

@@ -1,7 +1,3 @@
-/*
- * One look a crew member can have: an id that the save state keeps, its species and gender (which
- * pick the name list) and its figure.
- */
 namespace aldetor.crewmember {
 	using System;
 	using UnityEngine;

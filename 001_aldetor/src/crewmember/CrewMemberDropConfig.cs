@@ -1,7 +1,3 @@
-/*
- * What hiring a crew member costs and what it brings: the price by crew count, the tiers with their
- * chance and perk ranges, the characters and the names by species and gender.
- */
 namespace aldetor.crewmember {
 	using System;
 	using System.Collections.Generic;

@@ -1,7 +1,3 @@
-/*
- * Switches music and sound effects on and off through the exposed volumes of the game's audio
- * mixer (Lifecycle.Mixer). It is placed in the boot scene and survives the scene switch.
- */
 using UnityEngine;
 using aldetor.game;
 

@@ -1,7 +1,3 @@
-/*
- * Marks a place in a command list: on entering it registers its name with the context, so a later
- * JumpCmd with that name continues from here. It finishes at once.
- */
 using aldetor.logging;
 using aldetor.util;
 using System;

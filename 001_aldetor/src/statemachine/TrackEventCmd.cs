@@ -1,6 +1,3 @@
-/*
- * Reports a named event (e.g. a tutorial step reached) to the tracking and finishes at once.
- */
 using System;
 using aldetor.datatypes;
 using aldetor.tracking;

@@ -1,8 +1,3 @@
-/*
- * The crew member of a slot, or the one picked from the list: figure, name and perks, with arrows
- * for how each perk compares and the perks it would drop. A tap is reported only while a member is
- * shown.
- */
 namespace aldetor.ui {
 	using System;
 	using System.Collections.Generic;

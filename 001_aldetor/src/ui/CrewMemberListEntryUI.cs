@@ -1,7 +1,3 @@
-/*
- * A crew slot of a ship, or an entry of the crew list: shows a crew member's figure and name, or
- * an empty slot, can be highlighted, and reports a tap with its crew index.
- */
 namespace aldetor.ui {
 	using System;
 	using UnityEngine;

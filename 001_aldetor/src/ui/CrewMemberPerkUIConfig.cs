@@ -1,7 +1,3 @@
-/*
- * The look of each crew member perk type: its icon and its localized name, as CrewMemberPerkUI
- * shows them.
- */
 namespace aldetor.ui {
 	using System;
 	using System.Collections.Generic;

@@ -21,7 +21,6 @@ namespace aldetor.datatypes
 		public T this[int _index]
 		{
 			get { return data[_index]; }
-			set { data[_index] = value; }
 		}
 
 		public void Add(T _item)

@@ -9,16 +9,8 @@ namespace aldetor.datatypes
 	[AttributeUsage(AttributeTargets.Class)]
 	public class NameAttribute : Attribute
 	{
-		private string name;
-
 		public NameAttribute(string _name)
 		{
-			name = _name;
-		}
-
-		public string Name
-		{
-			get { return name; }
 		}
 	}
 }

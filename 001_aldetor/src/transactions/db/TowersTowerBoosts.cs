@@ -1,8 +1,3 @@
-/*
- * The boosts of a tower in the save state, one entry per boost type, kept as start time and
- * duration. Reduce moves the start forward and shortens the duration by the same span, so the end
- * stays where it is and time already counted off is not counted off again.
- */
 using aldetor.util;
 using aldetor.transactions;
 using System.Collections.Generic;
@@ -45,6 +40,7 @@ namespace aldetor.transactions.db
 
       public void Extend(TimeSpan _duration) { duration += (int)_duration.TotalSeconds; }
 
+      // the end stays; the start moves on by the time already counted off
       public void Reduce(TimeSpan _duration)
       {
         int seconds = (int)_duration.TotalSeconds;

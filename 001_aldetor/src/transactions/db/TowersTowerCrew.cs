@@ -1,7 +1,3 @@
-/*
- * The crew members hired for a tower in the save state, assigned or not; the floors hold which
- * of them work on which ship.
- */
 using aldetor.util;
 using aldetor.transactions;
 using aldetor.crewmember;

@@ -1,8 +1,3 @@
-/*
- * One hired crew member: a unique id, a name, the character it looks like, its tier, what it cost
- * and its perks. A member made for the hire screen gets a new id; the save state keeps the id the
- * hire transaction carries.
- */
 using aldetor.util;
 using aldetor.transactions;
 using aldetor.crewmember;
@@ -40,6 +35,7 @@ namespace aldetor.transactions.db
 
     internal TowersTowerCrewMember() { }
 
+    // a new id, for the hire screen; the save state keeps the id the hire transaction carries
     public TowersTowerCrewMember(string _name, string _characterId, int _tier, double _purchaseCost, List<TowersTowerCrewMemberPerk> _perks)
       : this(Guid.NewGuid().ToString(), _name, _characterId, _tier, _purchaseCost, _perks)
     {

@@ -1,7 +1,3 @@
-/*
- * One perk of a crew member: its type and its value (a fraction for the percentage perks, levels
- * for BonusLevel).
- */
 using aldetor.crewmember;
 using System;
 
@@ -14,6 +10,7 @@ namespace aldetor.transactions.db
     private CrewMemberPerkTypes type;
     public CrewMemberPerkTypes Type { get { return type; } }
 
+    // a fraction for the percentage perks, levels for BonusLevel
     [UnityEngine.SerializeField]
     private float value;
     public float Value { get { return value; } }

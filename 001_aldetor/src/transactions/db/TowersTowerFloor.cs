@@ -1,7 +1,3 @@
-/*
- * One floor of a tower in the save state: its level, research level and claim, the ships bought
- * on it (by ship index) and the crew member ids assigned to the slots of each ship.
- */
 using aldetor.util;
 using aldetor.transactions;
 using System.Collections.Generic;

@@ -1,6 +1,3 @@
-/*
- * The progress of each ship of one floor (by dock index) at the moment the player left the tower.
- */
 using aldetor.util;
 using aldetor.transactions;
 using System;

@@ -1,7 +1,3 @@
-/*
- * What a tower keeps while the player is away: the leave time, whether an idle reward is still
- * to be paid out, and the progress of the ships of each floor at leaving.
- */
 using aldetor.util;
 using aldetor.transactions;
 using System.Collections.Generic;

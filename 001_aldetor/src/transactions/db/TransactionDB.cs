@@ -1,7 +1,3 @@
-/*
- * The game's save state: the user's server credentials, the statistics, the towers and the
- * inventory. The transactions change it; TransactionDBBase saves and loads it as one versioned blob.
- */
 using aldetor.util;
 using aldetor.transactions;
 using System;

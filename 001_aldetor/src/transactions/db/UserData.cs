@@ -1,7 +1,3 @@
-/*
- * The credentials of the player's server account. They are stored in the DB files only (set by
- * TransactionDBManager.StoreUserCredentials), not through a transaction.
- */
 using aldetor.util;
 using System;
 
@@ -20,6 +16,7 @@ namespace aldetor.transactions.db
 
     public bool HasCredentials { get { return !string.IsNullOrEmpty(userId); } }
 
+    // written straight to the DB files (TransactionDBManager.StoreUserCredentials), not by a transaction
     public void SetCredentials(string _userId, string _password) { userId = _userId; password = _password; }
 
     // ------------------------------------
