@@ -6,7 +6,7 @@
 //   back          the back key
 //   pause, resume leave the app and come back
 //   wait SECONDS  let time pass
-//   quit          leave the game
+//   quit          leave the game (paused, then quit)
 // Time runs as on a phone: frames are paced to the clock, and none run while the app is paused.
 // At the end of input it leaves as Android does: the app is paused, then quit.
 using System;
@@ -47,11 +47,7 @@ namespace aldetor.example
                 }
                 if (!EngineLoop.QuitRequested)
                 {
-                    if (!paused)
-                    {
-                        EngineLoop.SetPaused(true);
-                    }
-                    Application.Quit();
+                    leave();
                 }
                 EngineLoop.Frame();
             }
@@ -107,7 +103,7 @@ namespace aldetor.example
                     run(seconds);
                     return true;
                 case "quit":
-                    Application.Quit();
+                    leave();
                     return true;
                 default:
                     return false;
@@ -117,6 +113,18 @@ namespace aldetor.example
         }
 
         private static bool paused;
+
+        /// <summary>
+        /// Leaves as Android does: the app is paused, then quit.
+        /// </summary>
+        private static void leave()
+        {
+            if (!paused)
+            {
+                EngineLoop.SetPaused(true);
+            }
+            Application.Quit();
+        }
 
         private static void run(float _seconds)
         {
