@@ -13,6 +13,7 @@ using aldetor.statemachine;
 using aldetor.transactions;
 using aldetor.transactions.db;
 using aldetor.tutorial;
+using aldetor.ui;
 using aldetor.util;
 using UnityEngine;
 using Xunit;
@@ -123,9 +124,11 @@ namespace aldetor.tests
             SetField(jump, "conditions", conditions("{\"type\":0,\"numericComparator\":0,\"value\":100}"));
             TrackEventCmd track = new TrackEventCmd();
             SetField(track, "eventName", "tutorial_loop_left");
-            TutorialConfig config = makeTutorial(label, waitForTap, jump, track);
+            // the last entry was added without its data yet: it is left out
+            TutorialConfig config = makeTutorial(label, waitForTap, jump, track, null);
 
             Assert.True(config.Evaluate());
+            Assert.Equal(4, config.Commands.Count);
             StateMachine machine = new StateMachine(config.Commands);
             machine.Update();
             Assert.Equal(1, machine.CommandIndex);
@@ -140,6 +143,19 @@ namespace aldetor.tests
             UIManager.Instance.NotifyButtonClicked("next");
             machine.Update();
             Assert.True(machine.IsFinished);
+        }
+
+        [Fact]
+        public void EachButtonThatRegisteredIsReportedWhenItLeaves()
+        {
+            List<string> left = new List<string>();
+            UIManager.Instance.ButtonUnregistered += (_button) => left.Add(_button.InterfaceId);
+            SimpleButton button = new GameObject("Button").AddComponent<SimpleButton>();
+            Assert.True(UIManager.Instance.IsRegistered(""));
+
+            UnityEngine.Object.Destroy(button.gameObject);
+            EngineLoop.Frame();
+            Assert.Equal(new[] { "" }, left);
         }
 
         [Fact]
@@ -202,7 +218,7 @@ namespace aldetor.tests
             foreach (ICommand command in _commands)
             {
                 List<UnityEngine.Object> objects;
-                entries.Add("{\"data\":\"" + CommandUtil.SerializeCommandBase64(command, out objects) + "\"}");
+                entries.Add(command == null ? "{}" : "{\"data\":\"" + CommandUtil.SerializeCommandBase64(command, out objects) + "\"}");
             }
             TutorialConfig config = ScriptableObject.CreateInstance<TutorialConfig>();
             SetField(config, "commands", JsonUtility.FromJson<CommandList>("{\"commands\":[" + string.Join(",", entries) + "]}"));

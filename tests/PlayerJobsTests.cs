@@ -5,10 +5,12 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text.RegularExpressions;
+using aldetor.balancing;
 using aldetor.brabemex;
 using aldetor.example;
 using aldetor.game;
 using aldetor.settings;
+using aldetor.statemachine;
 using aldetor.transactions;
 using aldetor.transactions.db;
 using aldetor.ui;
@@ -165,6 +167,10 @@ namespace aldetor.tests
             Assert.Contains(", 1, Tower, notification_small, notification_big, Tower, Your ships are waiting at their docks.)", suspend);
 
             Assert.Contains("NotificationHelper.CancelAllNotifications()", Printed(() => EngineLoop.SetPaused(false)));
+
+            // an hour that has passed today comes tomorrow
+            TimeSpan midnight = JsonUtility.FromJson<NotificationEntry>("{\"time\":{}}").Time;
+            Assert.InRange(midnight, TimeSpan.Zero, TimeSpan.FromDays(1));
         }
 
         [Fact]
@@ -217,6 +223,12 @@ namespace aldetor.tests
             Restart();
             EngineLoop.Run(1f);
             Assert.Equal(0, ScreenController.TutorialInstance.ScreenCount);
+
+            // a push saved before the command took a text (version 1) still shows its screen
+            List<UnityEngine.Object> screen = new List<UnityEngine.Object> { Resources.Load<TutorialScreen>("tutorial/TutorialScreen") };
+            CommandUtil.DeserializeCommandBase64("AQAAAAEAAAAAAAAA", screen).Update(null);
+            EngineLoop.Run(0.5f);
+            Assert.Equal(1, ScreenController.TutorialInstance.ScreenCount);
         }
 
         private static void back()

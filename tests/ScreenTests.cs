@@ -1,5 +1,6 @@
 // The framework's UI plumbing on the engine loop: the screen controller's queue with the cheat
-// screens, back-button routing, localized texts, the object pool and the sanity check.
+// screens, back-button routing, localized texts, the object pool and the sanity check; and two of
+// the game's own UI parts.
 using System.Collections.Generic;
 using aldetor.cheats;
 using aldetor.datatypes;
@@ -148,6 +149,42 @@ namespace aldetor.tests
             LanguageManager.SetLanguage(SupportedLanguages.FR);
             Assert.Equal("Cost 5 of 10", label.text);
             LanguageManager.SetLanguage(SupportedLanguages.EN);
+        }
+
+        [Fact]
+        public void TheCrewUnlockedScreenShowsTheFloorOfItsNewestConfig()
+        {
+            GameObject obj = new GameObject("FloorCrewUnlockedScreen");
+            obj.SetActive(false);
+            FloorCrewUnlockedScreen screen = obj.AddComponent<FloorCrewUnlockedScreen>();
+            LocalizableText header = obj.AddComponent<LocalizableText>();
+            header.LocalizedText.Texts = new[] { "Floor ##1##" };
+            SetField(screen, "header", header);
+            SetField(screen, "description", header);
+            SetField(screen, "button", obj.AddComponent<StatefulButton>());
+            obj.SetActive(true);
+
+            screen.Init(new FloorCrewUnlockedScreen.Config { floorId = 1 });
+            screen.OnShow(true);
+            screen.Init(new FloorCrewUnlockedScreen.Config { floorId = 2 });
+            screen.OnShow(false);
+            Assert.Equal("Floor 2", header.text);
+        }
+
+        [Fact]
+        public void TheArrowKeysScrollTheWayTheyPoint()
+        {
+            ArrowScroll scroll = new GameObject("Scroll").AddComponent<ArrowScroll>();
+            scroll.scrollRect = scroll.gameObject.AddComponent<ScrollRect>();
+            scroll.scrollRect.verticalNormalizedPosition = 0.5f;
+            scroll.speed = 1f;
+
+            EngineLoop.PressKey(KeyCode.DownArrow);
+            EngineLoop.Frame();
+            float down = scroll.scrollRect.verticalNormalizedPosition;
+            EngineLoop.PressKey(KeyCode.UpArrow);
+            EngineLoop.Frame();
+            Assert.True(down < 0.5f && scroll.scrollRect.verticalNormalizedPosition > down);
         }
 
         private class CountingPoolable : Poolable

@@ -5,12 +5,14 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using aldetor.balancing;
 using aldetor.crewmember;
 using aldetor.example;
 using aldetor.game;
 using aldetor.game.ui;
 using aldetor.transactions;
 using aldetor.transactions.db;
+using aldetor.tutorial;
 using aldetor.ui;
 using UnityEngine;
 using UnityEngine.UI;
@@ -51,6 +53,12 @@ namespace aldetor.tests
             // the floor screen at the max level: no increase to a next level
             Tap("hangar_1");
             Assert.Contains("Production=\"Production 110\"  Time=\"Time 3 s\"", Phone.Describe());
+            // no next unlock: no progress bar, until the part shows a level that has one
+            FloorUpgradeUnlockUI unlock = ScreenController.MenuInstance.GetComponentInChildren<FloorUpgradeUnlockUI>();
+            GameObject progress = ((Component)GetField(unlock, "ProgressBar")).gameObject;
+            Assert.False(progress.activeSelf);
+            unlock.UpdateUI(1, Resources.Load<FloorBalancing>("balancing/floors/Floor_1"));
+            Assert.True(progress.activeSelf);
         }
 
         [Fact]
@@ -76,6 +84,10 @@ namespace aldetor.tests
             TransactionDBManager.Instance.Statistics.meta.SetABGroup("gameplay_v02_info_ui");
             Restart();
             Assert.Contains("Level=\"1\"  NoPilot=\"A ship has no pilot\"  (upgrade_1)", Phone.Describe());
+            TutorialUIManager.Instance.HideUI("info_1");
+            Assert.False(UIManager.Instance.IsVisible("info_1"));
+            TutorialUIManager.Instance.ShowUI("info_1");
+            Assert.True(UIManager.Instance.IsVisible("info_1"));
 
             TowersTowerCrewMember pilot = member("X", CrewMemberPerkTypes.ExtraLootChance, 0.1f, CrewMemberPerkTypes.ExtraLootChance, 0.1f);
             Apply(new AddCrewMemberTransaction_v2("Tower_01", false, pilot), new AssignCrewMemberTransaction("Tower_01", 1, 0, 0, pilot.Id));

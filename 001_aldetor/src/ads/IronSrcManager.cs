@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using aldetor.logging;
 using UnityEngine;
+using Logger = aldetor.logging.Logger;
 
 
 namespace aldetor.ads

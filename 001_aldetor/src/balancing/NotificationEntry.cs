@@ -30,6 +30,10 @@ namespace aldetor.balancing
 
 				DateTime next = now.AddDays(span.Days);
 				next = new DateTime(next.Year, next.Month, next.Day, span.Hours, span.Minutes, span.Seconds);
+				if (next < now)
+				{
+					next = next.AddDays(1);
+				}
 
 				return next.Subtract(now);
 			}

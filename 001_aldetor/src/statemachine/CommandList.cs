@@ -18,7 +18,11 @@ namespace aldetor.statemachine
 
             for (int i = 0; i < commands.Count; i++)
             {
-                cmds.Add(commands[i].Clone());
+                ICommand cmd = commands[i].Clone();
+                if (cmd != null)
+                {
+                    cmds.Add(cmd);
+                }
             }
           
 

@@ -35,7 +35,7 @@ namespace aldetor.statemachine
 
         public ICommand Clone()
         {
-            return CommandUtil.DeserializeCommandBase64(data, dataObjects);
+            return data != null ? CommandUtil.DeserializeCommandBase64(data, dataObjects) : null;
         }
     }
 }

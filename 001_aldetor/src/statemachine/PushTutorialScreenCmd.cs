@@ -48,7 +48,7 @@ namespace aldetor.statemachine
         public override void Update(StateMachineContext _ctx)
         {
             var config = new TutorialScreen.Config();
-            config.Text = text.LocalizedText;
+            config.Text = text != null ? text.LocalizedText : null;
             ScreenController.TutorialInstance.PushScreen(this.screen, config);
         }
 

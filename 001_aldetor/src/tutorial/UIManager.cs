@@ -90,7 +90,7 @@ namespace aldetor.tutorial
                 {
                     UIUnregistered(_ui);
                 }
-                StatefulButton button = _ui as StatefulButton;
+                IButton button = _ui as IButton;
                 if (button != null)
                 {
                     if (ButtonUnregistered != null)

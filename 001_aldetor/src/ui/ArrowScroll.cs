@@ -20,13 +20,13 @@ public class ArrowScroll : MonoBehaviour {
 		{
 			if (Input.GetKey (KeyCode.DownArrow))
 			{
-				// Down raises the normalized position and Up lowers it; Down wins when both are
-				// held.
-				scrollRect.verticalNormalizedPosition += speed * Time.deltaTime;
+				// Down lowers the normalized position (0 is the bottom) and Up raises it; Down wins
+				// when both are held.
+				scrollRect.verticalNormalizedPosition -= speed * Time.deltaTime;
 			}
 			else if (Input.GetKey (KeyCode.UpArrow))
 			{
-				scrollRect.verticalNormalizedPosition -= speed * Time.deltaTime;
+				scrollRect.verticalNormalizedPosition += speed * Time.deltaTime;
 			}
 		}
 	}

@@ -34,14 +34,12 @@ namespace aldetor.ui
             {
                 BackButtonStack.Instance.AddCallback(onBackButton);
                 button.onClick.AddListener(onButton);
+            }
 
-                {
-                    if (config != null)
-                    {
-                        header.SetText(config.floorId);
-                        description.SetText(config.floorId);
-                    }
-                }
+            if (config != null)
+            {
+                header.SetText(config.floorId);
+                description.SetText(config.floorId);
             }
         }
 

@@ -89,7 +89,7 @@ namespace aldetor.ui {
 
     public bool IsVisible {
       get {
-        return isInvisible;
+        return !isInvisible;
       }
     }
 

@@ -36,6 +36,7 @@ public class FloorUpgradeUnlockUI : MonoBehaviour, ISanityCheck {
         } else {
             LevelText.gameObject.SetActive(true);
             LevelText.SetText(eL);
+            ProgressBar.gameObject.SetActive(true);
             ProgressBar.SetProgress((_level - sL) / ((float) (eL - sL)));
         }
         AutoUnloadUI.SetActive(fType == FloorUnlockType.Auto_Unload);
