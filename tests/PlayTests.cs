@@ -1,11 +1,17 @@
 // The game as a player starts it: the example's scenes and the data of Resources on the engine
 // loop, with the server stand-in, the player tapping the real buttons.
 using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Threading.Tasks;
 using aldetor.brabemex;
 using aldetor.example;
 using aldetor.game;
+using aldetor.transactions;
 using aldetor.transactions.db;
 using aldetor.ui;
+using aldetor.util;
 using stubs.server;
 using UnityEngine;
 using Xunit;
@@ -124,6 +130,16 @@ namespace aldetor.tests
             Assert.Contains("(ship_1_0)", screen);
             Assert.Contains("(upgrade_1)", screen);
             Assert.Contains("Claim for 50", screen);
+
+            // the advertising id is kept; a second ask while a request is under way waits for its answer
+            AdvertiserIdHelper ids = AdvertiserIdHelper.Instance;
+            Assert.Equal(ids.AdvertiserId, db.Statistics.meta.IDFA);
+            int answered = 0;
+            ids.RetrieveId(() => answered++);
+            ids.RetrieveId(() => answered++);
+            Assert.Equal(0, answered);
+            EngineLoop.Frame();
+            Assert.Equal(2, answered);
         }
 
         [Fact]
@@ -150,6 +166,38 @@ namespace aldetor.tests
             Assert.Equal((int)db.LatestLiveTransaction, Server.GetTransactions(db.User.UserID).Count);
             Assert.Equal(db.LatestLiveTransaction, Server.GetLatestTransaction(db.User.UserID));
             Assert.Contains("(Not synced: 0)", Phone.Describe());
+
+            // the answer to a batch was lost: the next batch starts at a stale id, is refused, and
+            // goes again from the id that the server gives anew (the open menu syncs at once)
+            SetField(BrabeMexGameDBService.Instance, "lastServerTransactionId", db.LatestLiveTransaction - 1);
+            Apply(new SessionStartTransaction(System.DateTime.UtcNow));
+            Assert.True(EngineLoop.RunUntil(() => db.LatestAckTransaction == db.LatestLiveTransaction, 30f));
+            Assert.Equal(db.LatestLiveTransaction, Server.GetLatestTransaction(db.User.UserID));
+        }
+
+        [Fact]
+        public void AnAnswerWhoseDateCannotBeReadStillReachesItsCaller()
+        {
+            TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            Task answer = Task.Run(() =>
+            {
+                using (TcpClient client = listener.AcceptTcpClient())
+                using (NetworkStream stream = client.GetStream())
+                {
+                    stream.Read(new byte[4096], 0, 4096);
+                    byte[] reply = Encoding.ASCII.GetBytes("HTTP/1.1 200 OK\r\nDate: someday\r\nContent-Length: 2\r\nConnection: close\r\n\r\nok");
+                    stream.Write(reply, 0, reply.Length);
+                }
+            });
+            string received = null;
+            BrabeMexService.Instance.SetURL("http://127.0.0.1:" + ((IPEndPoint)listener.LocalEndpoint).Port + "/");
+            BrabeMexService.Instance.QueueRequest("game", null, (_code, _text) => received = _code + " " + _text);
+
+            Assert.True(EngineLoop.RunUntil(() => received != null, 5f));
+            Assert.Equal("200 ok", received);
+            answer.Wait();
+            listener.Stop();
         }
 
         [Fact]

@@ -4,6 +4,7 @@
 using System.Collections.Generic;
 using aldetor.cheats;
 using aldetor.datatypes;
+using aldetor.logging;
 using aldetor.objectpool;
 using aldetor.sanitycheck;
 using aldetor.ui;
@@ -73,6 +74,10 @@ namespace aldetor.tests
             Assert.Equal(0, menu.ScreenCount);
             Assert.True(screen == null);
             Assert.Equal(3, pushed.Count);
+
+            CheatCategory toggle = CheatManager.Instance.Root.AddCategory("Toggle");
+            toggle.WithFn((bool _on) => _on ? "on" : "off");
+            Assert.True(toggle.HasFunction);
         }
 
         [Fact]
@@ -185,6 +190,22 @@ namespace aldetor.tests
             EngineLoop.PressKey(KeyCode.UpArrow);
             EngineLoop.Frame();
             Assert.True(down < 0.5f && scroll.scrollRect.verticalNormalizedPosition > down);
+        }
+
+        [Fact]
+        public void TheDebugConsoleShowsTheNewestLogLines()
+        {
+            GameObject obj = new GameObject("DebugConsole");
+            obj.SetActive(false);
+            DebugConsole console = obj.AddComponent<DebugConsole>();
+            Text lines = obj.AddComponent<Text>();
+            SetField(console, "textObject", lines);
+            SetField(console, "maxLines", 1);
+            obj.SetActive(true);
+
+            LogManager.Instance.GetLogger(typeof(ScreenTests)).Err("first");
+            LogManager.Instance.GetLogger(typeof(ScreenTests)).Err("second");
+            Assert.Equal("<color=#ff0000>[ScreenTests] second</color>", lines.text.Trim());
         }
 
         private class CountingPoolable : Poolable

@@ -100,6 +100,7 @@ namespace aldetor.tests
 
             Assert.Equal(new[] { "b+c", "d" }, fromOne.ConvertAll(t => ((NoteTransaction)t).Text));
             Assert.Equal(new ulong[] { 1, 3 }, fromOne.ConvertAll(t => t.DBVersion));
+            Assert.Equal(new ulong[] { 1 }, Log.GetTransactions(1, 1).ConvertAll(t => t.DBVersion));
             Assert.Equal("0:a 1:b 2:+c 3:d", read(Log.GetFileName(), out bool hasError));
             Assert.False(hasError);
         }
@@ -127,6 +128,19 @@ namespace aldetor.tests
             RunToEnd(Log.EnsureValidTransactionFile());
             Assert.Equal("0:a 1:b", read(Log.GetFileName(), out hasError));
             Assert.False(hasError);
+
+            // an entry of an unknown format version, and one whose length runs past the file's end
+            byte[] entries = File.ReadAllBytes(Log.GetFileName());
+            int entry = entries.Length / 2;
+            entries[entry] = 2;
+            File.WriteAllBytes(Log.GetFileName(), entries);
+            Assert.Equal("0:a", read(Log.GetFileName(), out hasError));
+            Assert.True(hasError);
+            entries[entry] = 1;
+            entries[entry + 4] = 0xff;
+            File.WriteAllBytes(Log.GetFileName(), entries);
+            Assert.Equal("0:a", read(Log.GetFileName(), out hasError));
+            Assert.True(hasError);
         }
 
         [Fact]

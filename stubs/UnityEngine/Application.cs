@@ -157,7 +157,7 @@ namespace UnityEngine
         }
     }
 
-    public class AndroidJavaClass
+    public class AndroidJavaClass : IDisposable
     {
         private readonly string className;
 
@@ -171,6 +171,11 @@ namespace UnityEngine
         {
             string arguments = args == null ? string.Empty : string.Join(", ", args);
             Console.WriteLine("AndroidJavaClass " + className + "." + methodName + "(" + arguments + ")");
+        }
+
+        /// <summary>Holds no Java reference, so there is nothing to release.</summary>
+        public void Dispose()
+        {
         }
     }
 }

@@ -548,10 +548,11 @@ namespace aldetor.brabemex
             if(_code == 400 && _text.Contains("ERR_UNEXPECTED_TRANSACTION_ID"))
             {
                 // Counts consecutive id mismatches. The first two fall through to the non-200
-                // return, and the batch is retried on later ticks. The third raises a validation
-                // error. Example: mismatch, mismatch, mismatch gives an error; mismatch followed
-                // by a 200 sets the counter back to 0.
+                // return; the server id is fetched again and the batch is retried on later ticks.
+                // The third raises a validation error. Example: mismatch, mismatch, mismatch gives
+                // an error; mismatch followed by a 200 sets the counter back to 0.
                 ++invalidTransactionIdCounter;
+                hasReceivedServerTransactionId = false;
 
                 //Not immediatelly but after 3 retries: Server did apply transactions, but response did not arrive
                 if(invalidTransactionIdCounter >= 3) 

@@ -399,10 +399,9 @@ namespace aldetor.brabemex
 	            }
 
 	            // If the server date reads 10:00:00 and local time is 10:00:03, the offset becomes
-	            // 3. A Date value DateTime.Parse cannot read throws and ends this Update before
-	            // any callback runs.
-	            if (res.responseHeaders != null && res.responseHeaders.ContainsKey("Date")) {
-	                DateTime serverDate = DateTime.Parse( res.responseHeaders["Date"] );
+	            // 3. A Date value that cannot be read leaves the offset as it was.
+	            DateTime serverDate;
+	            if (res.responseHeaders != null && res.responseHeaders.ContainsKey("Date") && DateTime.TryParse( res.responseHeaders["Date"], out serverDate )) {
 	                this.serverDiffInSeconds = DateTime.Now.Subtract( serverDate ).TotalSeconds;
 
 	                this.lastServerResponse = DateTime.UtcNow;

@@ -32,7 +32,7 @@ namespace aldetor.cheats
         public bool HasDescription { get { return this.description != null; } }
         public string Description { get { return this.description; } }
 
-        public bool HasFunction { get { return this.paramFn != null || this.fn != null || this.hexParamFn != null; } }
+        public bool HasFunction { get { return this.paramFn != null || this.fn != null || this.boolFn != null || this.hexParamFn != null; } }
         public bool IsVoidFunction { get { return this.fn != null; } }
         public bool IsBoolFunction { get { return this.boolFn != null; } }
         public bool HasParameter { get { return this.paramFn != null; } }

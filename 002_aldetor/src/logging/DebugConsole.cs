@@ -18,7 +18,13 @@ namespace aldetor.logging
 
         private void Awake()
         {
-            Destroy(this.gameObject);
+            if (instance != null)
+            {
+                Destroy(this.gameObject);
+                return;
+            }
+            instance = this;
+            LogManager.Instance.RegisterLog(this.LogHandler);
         }
         
         private void LogHandler(LogSeverity __severity, string __source, string __text)
@@ -52,6 +58,7 @@ namespace aldetor.logging
             if (instance != null && instance.GetInstanceID() == this.GetInstanceID())
             {
                 instance = null;
+                LogManager.Instance.UnregisterLog(this.LogHandler);
             }
         }
 

@@ -146,6 +146,11 @@ namespace aldetor.transactions
                 return null;
             }
             int len = System.BitConverter.ToInt32(lenBytes, 0);
+            if (len < 0 || len > fileStream.Length - fileStream.Position)
+            {
+                fileStream.Close();
+                return null;
+            }
 
             byte[] result = new byte[len];
             if (fileStream.Read(result, 0, len) != len)

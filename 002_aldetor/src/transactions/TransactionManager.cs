@@ -121,7 +121,7 @@ public class TransactionManager
         TransactionReader reader = new TransactionReader(GetFileName());
         TransactionV1 previous = null;
         // Reading stops at the first read error, so entries after it are not returned.
-        while (!reader.EndReached && !reader.HasError && transactions.Count <= _count) {
+        while (!reader.EndReached && !reader.HasError && transactions.Count < _count) {
             TransactionV1 transaction = reader.ReadNext();
             if (transaction != null && _minTransaction <= transaction.DBVersion) {
                 if (previous == null) {

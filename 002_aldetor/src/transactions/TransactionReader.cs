@@ -40,10 +40,9 @@ namespace aldetor.transactions
                 {
                     return ret;
                 }
-                
-                hasError = true;
             }
 
+            hasError = true;
             return null;
         }
 

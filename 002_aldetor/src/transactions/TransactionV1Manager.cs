@@ -108,8 +108,8 @@ public class TransactionV1Manager
 
     /// <summary>
     /// Reads one entry laid out as a 4-byte length, that many data bytes and a 16-byte MD5 of the
-    /// data. A short read at any step or a hash mismatch returns null, and the data is decoded only
-    /// after the hash matches.
+    /// data. A short read at any step, a length beyond the file's end or a hash mismatch returns
+    /// null, and the data is decoded only after the hash matches.
     /// </summary>
     public TransactionV1 VerifyTransactionV1Entry(FileStream _file)
     {
@@ -118,6 +118,9 @@ public class TransactionV1Manager
             return null;
         }
         int size = BitConverter.ToInt32(_byteSize, 0);
+        if (size < 0 || size > _file.Length - _file.Position) {
+            return null;
+        }
 
         byte[] _data = new byte[size];
         if (_file.Read(_data, 0, size) != size) {
@@ -129,8 +132,10 @@ public class TransactionV1Manager
             return null;
         }
 
-        MD5CryptoServiceProvider tmpHash = new MD5CryptoServiceProvider();
-        byte[] _testHash = tmpHash.ComputeHash(_data);
+        byte[] _testHash;
+        using (MD5CryptoServiceProvider tmpHash = new MD5CryptoServiceProvider()) {
+            _testHash = tmpHash.ComputeHash(_data);
+        }
         if (!DataUtil.CompareByteArray(_hash, _testHash)) {
             return null;
         }

@@ -22,8 +22,11 @@ namespace aldetor.transactions
             }
             
             byte[] data = stream.ToArray();
-            MD5 md5 = new MD5CryptoServiceProvider();
-            byte[] digest = md5.ComputeHash(data);
+            byte[] digest;
+            using (MD5 md5 = new MD5CryptoServiceProvider())
+            {
+                digest = md5.ComputeHash(data);
+            }
 
             transactionFile.WriteByte(1);
             transactionFile.Write(BitConverter.GetBytes(data.Length), 0, 4);

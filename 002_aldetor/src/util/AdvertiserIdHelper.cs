@@ -67,8 +67,8 @@ public class AdvertiserIdHelper
 				callbacks.AddCallback(_callback);
 			retrieveId();
 		}
-		else if(_callback != null)
-			_callback();
+		else
+			callbacks.AddCallback(_callback);
 	}
 
 	/// <summary>

@@ -33,8 +33,10 @@ namespace aldetor.util
 
         private static void ScheduleNotification_Android(int _seconds, int _id, string _channel, string _smallIcon, string _largeIcon, string _title, string _text)
         {
-            AndroidJavaClass notificationHelper = new AndroidJavaClass("com.altavo.notifications.NotificationHelper");
-            notificationHelper.CallStatic("ScheduleNotification", _seconds, _id, _channel, _smallIcon, _largeIcon, _title, _text);
+            using (AndroidJavaClass notificationHelper = new AndroidJavaClass("com.altavo.notifications.NotificationHelper"))
+            {
+                notificationHelper.CallStatic("ScheduleNotification", _seconds, _id, _channel, _smallIcon, _largeIcon, _title, _text);
+            }
         }
 
         private static void ScheduleNotification_Ios(int _seconds, string _title, string _text)
@@ -69,8 +71,10 @@ namespace aldetor.util
 
         private static void CancelAllNotifications_Android()
         {
-            AndroidJavaClass notificationHelper = new AndroidJavaClass("com.altavo.notifications.NotificationHelper");
-            notificationHelper.CallStatic("CancelAllNotifications");
+            using (AndroidJavaClass notificationHelper = new AndroidJavaClass("com.altavo.notifications.NotificationHelper"))
+            {
+                notificationHelper.CallStatic("CancelAllNotifications");
+            }
         }
 
         private static void CancelAllNotifications_Ios()

@@ -1,7 +1,7 @@
 /*
  * Eases a Vector3 by running three separate ValueEasing instances, one per axis, all built with
  * the same duration and curve. Callers advance time through Increase, which steps every axis and
- * then rebuilds the combined vector, so Current stays Vector3.zero until Increase is first called.
+ * then rebuilds the combined vector; before the first Increase, Current is the start value.
  */
 using UnityEngine;
 
@@ -21,12 +21,14 @@ namespace aldetor.util {
 			x = new ValueEasing(_from.x, _to.x, _duration, _easing);
 			y = new ValueEasing(_from.y, _to.y, _duration, _easing);
 			z = new ValueEasing(_from.z, _to.z, _duration, _easing);
+			current = _from;
 		}
 
 		public Vector3Easing (Vector3 _from, Vector3 _to, float _duration, EasingEquationDelegate _easingEquation) {
 			x = new ValueEasing(_from.x, _to.x, _duration, _easingEquation);
 			y = new ValueEasing(_from.y, _to.y, _duration, _easingEquation);
 			z = new ValueEasing(_from.z, _to.z, _duration, _easingEquation);
+			current = _from;
 		}
 
 		public Vector3 Current {
