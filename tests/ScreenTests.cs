@@ -1,6 +1,6 @@
 // The framework's UI plumbing on the engine loop: the screen controller's queue with the cheat
-// screens, back-button routing, localized texts, the object pool and the sanity check; and two of
-// the game's own UI parts.
+// screens, back-button routing, localized texts, the object pool, the sanity check and the debug
+// console; and two of the game's own UI parts.
 using System.Collections.Generic;
 using aldetor.cheats;
 using aldetor.datatypes;
