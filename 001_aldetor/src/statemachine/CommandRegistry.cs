@@ -56,24 +56,24 @@ namespace aldetor.statemachine
             dictionary.Add(CommandTypes.TrackTutorialEndEvent, typeof (TrackTutorialEndEventCmd));
             dictionary.Add(CommandTypes.CloseScreens, typeof (CloseScreensCmd));
 
-            conditionLookup = dictionary;
+            commandLookup = dictionary;
 
             reverseLookup = new Dictionary<Type, CommandTypes>();
             reverseLookup.Clear();
-            foreach (var kvp in conditionLookup)
+            foreach (var kvp in commandLookup)
             {
                 reverseLookup.Add(kvp.Value, kvp.Key);
             }
         }
 
-        private static Dictionary<CommandTypes, Type> conditionLookup;
+        private static Dictionary<CommandTypes, Type> commandLookup;
         private static Dictionary<Type, CommandTypes> reverseLookup;
 
         public static Type GetType(CommandTypes _type)
         {
-            if (conditionLookup.ContainsKey(_type))
+            if (commandLookup.ContainsKey(_type))
             {
-                return conditionLookup[_type];
+                return commandLookup[_type];
             }
             return null;
         }
