@@ -141,14 +141,14 @@ namespace aldetor.ui {
 
 		private void updateDetailUI() {
 			if (config != null) {
-				var towers = TransactionDBManager.Instance.Towers.GetTower(config.balancing.Id);
+				var tower = TransactionDBManager.Instance.Towers.GetTower(config.balancing.Id);
 				TowersTowerCrewMember assignedCrew    = null;
 				TowersTowerCrewMember selectedCrewMember = null;
 				
 				// Assigned Crew
-				var assignedCrewMemberId = towers.GetFloor(config.floorId).GetAssignedCrewMember(config.shipIdx, config.crewIdx);
+				var assignedCrewMemberId = tower.GetFloor(config.floorId).GetAssignedCrewMember(config.shipIdx, config.crewIdx);
 				if (assignedCrewMemberId != null) {
-					assignedCrew = towers.Crew.GetById(assignedCrewMemberId);
+					assignedCrew = tower.Crew.GetById(assignedCrewMemberId);
 				}
 				if (assignedCrew == null) {
 					AssignedCrew.SetEmpty();
@@ -159,7 +159,7 @@ namespace aldetor.ui {
 				
 				// Selected Crew Member
 				if (selectedCrewMemberId != null) {
-					selectedCrewMember = towers.Crew.GetById(selectedCrewMemberId);
+					selectedCrewMember = tower.Crew.GetById(selectedCrewMemberId);
 				}
 				if (selectedCrewMember == null) {
 					SelectedCrew.SetEmpty();
@@ -211,20 +211,20 @@ namespace aldetor.ui {
 		}
 
 		private void updateList() {
-			var towers = TransactionDBManager.Instance.Towers.GetTower(config.balancing.Id);
-			CrewCount.SetText(towers.Crew.Count);
+			var tower = TransactionDBManager.Instance.Towers.GetTower(config.balancing.Id);
+			CrewCount.SetText(tower.Crew.Count);
 			
 			updateDetailUI();
 			
 			if (config != null) { 
-				double crewUpgradeCost = config.balancing.CrewMember.GetCost(towers.Crew.Count + 1);
+				double crewUpgradeCost = config.balancing.CrewMember.GetCost(tower.Crew.Count + 1);
 				NewCrewMemberUI.SetPrice(crewUpgradeCost);
 
 				
 
 				cleanupCrew();
 				
-				var unassignedCrew = towers.GetUnassignedCrewMembers();
+				var unassignedCrew = tower.GetUnassignedCrewMembers();
 				EmptyListUI.SetActive(unassignedCrew.Count == 0);
 				for (int i = 0; i < unassignedCrew.Count; i++) {
 					var obj = PooledObjectManager.Instance.GetObject(CrewMemberPrefab);
@@ -301,8 +301,8 @@ namespace aldetor.ui {
 
 		private void onHireNewCrewMember() {
 			if (config != null) {
-				var towers = TransactionDBManager.Instance.Towers.GetTower(config.balancing.Id);
-				int idx = towers.Crew.Count;
+				var tower = TransactionDBManager.Instance.Towers.GetTower(config.balancing.Id);
+				int idx = tower.Crew.Count;
 				
 				double upgradeCost = config.balancing.CrewMember.GetCost(idx + 1);
 				if (CurrencyManager.Instance.Credits >= upgradeCost) {

@@ -112,16 +112,14 @@ namespace aldetor.ui
                     if (boost != null && !boost.IsActive(now))
                     {
                         // remove the old boost
-                        var t = new RemoveTowerBoostTransaction(config.balancing.Id, TowersTowerBoosts.TowerBoostType.DoubleIncome);
-                        TransactionDBManager.Instance.ApplyTransaction(t);
+                        TransactionDBManager.Instance.ApplyTransaction(new RemoveTowerBoostTransaction(config.balancing.Id, TowersTowerBoosts.TowerBoostType.DoubleIncome));
                         boost = null;
                     }
 
                     if (boost == null)
                     {
                         // add a new boost
-                        var t = new AddTowerBoostTransaction(config.balancing.Id, TowersTowerBoosts.TowerBoostType.DoubleIncome, now, config.balancing.DoubleIncomeAdBoost);
-                        TransactionDBManager.Instance.ApplyTransaction(t);
+                        TransactionDBManager.Instance.ApplyTransaction(new AddTowerBoostTransaction(config.balancing.Id, TowersTowerBoosts.TowerBoostType.DoubleIncome, now, config.balancing.DoubleIncomeAdBoost));
                     }
                     else
                     {
@@ -132,8 +130,7 @@ namespace aldetor.ui
                             adBoost = config.balancing.DoubleIncomeAdBoostMax.Subtract(remainingTime);
                         }
                         extendedConfig.timespan = adBoost;
-                        var t = new ExtendTowerBoostTransaction(config.balancing.Id, TowersTowerBoosts.TowerBoostType.DoubleIncome, adBoost);
-                        TransactionDBManager.Instance.ApplyTransaction(t);
+                        TransactionDBManager.Instance.ApplyTransaction(new ExtendTowerBoostTransaction(config.balancing.Id, TowersTowerBoosts.TowerBoostType.DoubleIncome, adBoost));
                     }
                     extendedConfig.ClosedCallback = () =>
                     {
@@ -164,8 +161,7 @@ namespace aldetor.ui
             if (boost != null && !boost.IsActive(now))
             {
                 // remove the old boost
-                var t = new RemoveTowerBoostTransaction(config.balancing.Id, TowersTowerBoosts.TowerBoostType.DoubleIncome);
-                TransactionDBManager.Instance.ApplyTransaction(t);
+                TransactionDBManager.Instance.ApplyTransaction(new RemoveTowerBoostTransaction(config.balancing.Id, TowersTowerBoosts.TowerBoostType.DoubleIncome));
                 boost = null;
             }
             TimeSpan remainingTime = TimeSpan.FromSeconds(0);

@@ -27,24 +27,24 @@ public class FloorUpgradeUnlockUI : MonoBehaviour, ISanityCheck {
     }
 
     public void UpdateUI(int _level, FloorBalancing _balancing) {
-        var sL = 0;
-        var eL = 0;
-        var fType = _balancing.GetNextUnlock(_level, out sL, out eL);
-        if (fType == FloorUnlockType.None) {
+        var startLevel = 0;
+        var endLevel = 0;
+        var unlockType = _balancing.GetNextUnlock(_level, out startLevel, out endLevel);
+        if (unlockType == FloorUnlockType.None) {
             LevelText.gameObject.SetActive(false);
             ProgressBar.gameObject.SetActive(false);
         } else {
             LevelText.gameObject.SetActive(true);
-            LevelText.SetText(eL);
+            LevelText.SetText(endLevel);
             ProgressBar.gameObject.SetActive(true);
-            ProgressBar.SetProgress((_level - sL) / ((float) (eL - sL)));
+            ProgressBar.SetProgress((_level - startLevel) / ((float) (endLevel - startLevel)));
         }
-        AutoUnloadUI.SetActive(fType == FloorUnlockType.Auto_Unload);
-        NewShipUI.SetActive(fType == FloorUnlockType.New_Ship);
-        Bonus50UI.SetActive(fType == FloorUnlockType.Bonus_50);
-        Bonus100UI.SetActive(fType == FloorUnlockType.Bonus_100);
+        AutoUnloadUI.SetActive(unlockType == FloorUnlockType.Auto_Unload);
+        NewShipUI.SetActive(unlockType == FloorUnlockType.New_Ship);
+        Bonus50UI.SetActive(unlockType == FloorUnlockType.Bonus_50);
+        Bonus100UI.SetActive(unlockType == FloorUnlockType.Bonus_100);
 
-        if (fType == FloorUnlockType.New_Ship) {
+        if (unlockType == FloorUnlockType.New_Ship) {
             setShip(_balancing.ShipPrefab);
         }
     }

@@ -200,8 +200,7 @@ public class GameMenuScreen : IAnimatedScreen, ISanityCheck {
     }
 
     private void updateVersionText() {
-        var text = "v" + Application.version + " - " + ClientBuildConfigManager.Instance.BuildHash;
-        versionText.text = text + " " + TransactionDBManager.Instance.LatestLiveTransaction;
+        versionText.text = "v" + Application.version + " - " + ClientBuildConfigManager.Instance.BuildHash + " " + TransactionDBManager.Instance.LatestLiveTransaction;
         if (BrabeMexGameDBService.Instance.HasReceivedLastServerTransaction) {
             versionText.text += " (Not synced: " + (TransactionDBManager.Instance.LatestLiveTransaction - BrabeMexGameDBService.Instance.LastServerTransaction) + ")";
         } else {

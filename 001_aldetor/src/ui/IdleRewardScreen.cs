@@ -63,13 +63,13 @@ public class IdleRewardScreen : IAnimatedScreen {
             blockAdsButton = true;
             blockTakeButton = true;
             Lifecycle.Instance.SetWatchingAd();
-            IronSrcRewardedAdManager.Instance.ShowReardedAd((arg) => {
+            IronSrcRewardedAdManager.Instance.ShowReardedAd((_watched) => {
                 blockTakeButton = false;
                 TakeButton.SetState(true);
-                blockAdsButton = arg;
+                blockAdsButton = _watched;
                 WatchButton.SetState(!blockAdsButton);
 
-                if (arg) {
+                if (_watched) {
                     adWatched = true;
                     OldCredits.SetText("" + NumberFormatUtil.DoubleToFormatedString(config.credits));
                     OldCredits.gameObject.SetActive(true);

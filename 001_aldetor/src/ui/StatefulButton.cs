@@ -244,12 +244,12 @@ namespace aldetor.ui {
         #region sanity check
 
         public bool DoSanityCheck(ISanityCheckLogger _log) {
-            bool cs = true;
+            bool ok = true;
 
             // check attributes
-            cs &= SanityCheckUtil.checkAttributes(this, _log);
+            ok &= SanityCheckUtil.checkAttributes(this, _log);
 
-            return cs;
+            return ok;
         }
 
         #endregion
