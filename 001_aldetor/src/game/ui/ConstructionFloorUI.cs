@@ -88,7 +88,7 @@ namespace aldetor.game.ui {
 
       double remainingCredits = CurrencyManager.Instance.Credits - cost;
 
-      var researchTransaction = new ResearchFloorTransaction (balancing.Id, floorId, 10);
+      var researchTransaction = new ResearchFloorTransaction (balancing.Id, floorId, floorBalancing.MaxResearchLevel);
       researchTransaction.SetCost (cost, remainingCredits, now);
       TransactionDBManager.Instance.ApplyTransaction (researchTransaction);
 
@@ -113,8 +113,7 @@ namespace aldetor.game.ui {
         TowerContext.Instance.EventBus.Notify (message);
       }
 
-      var fbm = FBManager.Instance;
-      fbm.TrackEvent ("claim_floor_" + balancing.Id + "_" + claimedFloorId);
+      FBManager.Instance.TrackEvent ("claim_floor_" + balancing.Id + "_" + claimedFloorId);
     }
 
     public bool DoSanityCheck (ISanityCheckLogger _log) {
