@@ -158,19 +158,19 @@ namespace aldetor.ads
 
         private void timerCallback()
         {
-            double _passed = DateTime.UtcNow.Subtract(bannerTs).TotalSeconds;
+            double passed = DateTime.UtcNow.Subtract(bannerTs).TotalSeconds;
 
             // A load that has neither succeeded nor failed within 30 seconds is treated as stalled
             // and restarted.
-            if (state == State.Loading && _passed > 30)
+            if (state == State.Loading && passed > 30)
             {
                 reloadBanner();
             }
 
-            // Example: a failure 6 seconds before a tick gives _passed 6 > 5, so loadBanner sets
+            // Example: a failure 6 seconds before a tick gives passed 6 > 5, so loadBanner sets
             // Loading and a new timestamp. Because the first branch also leaves the state Loading,
             // both branches never fire in one tick.
-            if (state == State.LoadFaield && _passed > 5)
+            if (state == State.LoadFaield && passed > 5)
             {
                 loadBanner();
             }

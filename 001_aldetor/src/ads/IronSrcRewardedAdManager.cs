@@ -105,10 +105,10 @@ namespace aldetor.ads
             FBManager.Instance.TrackAdImpression();
             // The list is swapped out before the loop, so a callback that calls ShowReardedAd adds
             // to the new list and is not run in this pass.
-            List<Action<bool>> _cscopy = rewardCallbacks;
+            List<Action<bool>> callbacks = rewardCallbacks;
             rewardCallbacks = new List<Action<bool>>();
-            for (int i = 0; i < _cscopy.Count; i++) {
-                _cscopy[i](_val);
+            for (int i = 0; i < callbacks.Count; i++) {
+                callbacks[i](_val);
             }
 
         }

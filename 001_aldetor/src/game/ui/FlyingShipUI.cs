@@ -151,14 +151,12 @@ namespace aldetor.game.ui
             else if (curTime <= FlyOutAnim.length)
             {
                 switchState(State.FlyOut);
-                float time = curTime;
-                animationComp[FlyOutAnim.name].time = time;
+                animationComp[FlyOutAnim.name].time = curTime;
             }
             else if (curTime <= FlyOutAnim.length + FlyInAnim.length)
             {
                 switchState(State.FlyIn);
-                float i_time = curTime - FlyOutAnim.length;
-                animationComp[FlyInAnim.name].time = i_time;
+                animationComp[FlyInAnim.name].time = curTime - FlyOutAnim.length;
             }
             else
             {

@@ -90,11 +90,11 @@ public class ResearchFloorUI : Poolable, ISanityCheck {
 	
 	void onResearchUpgrade(object _obj)
 	{
-		int topTowerIndex = balancing.FloorCount;
-		TowersTower _towerData = TransactionDBManager.Instance.Towers.GetTower(balancing.Id);
-		for(int i = 2; i <= topTowerIndex; i++) {
+		int topFloorId = balancing.FloorCount;
+		TowersTower towerData = TransactionDBManager.Instance.Towers.GetTower(balancing.Id);
+		for(int i = 2; i <= topFloorId; i++) {
 			FloorBalancing floorBalancing = balancing.GetFloor(i);
-			TowersTowerFloor floorData = _towerData.GetFloor(i);
+			TowersTowerFloor floorData = towerData.GetFloor(i);
 			if(floorData.ResearchLevel < floorBalancing.MaxResearchLevel) {
 				setShip(floorBalancing.ShipPrefab);
 				break;
@@ -125,9 +125,9 @@ public class ResearchFloorUI : Poolable, ISanityCheck {
 		
 		cleanupShip();
 		
-		GameObject dockObject = PooledObjectManager.Instance.GetObject(_prefab);
-        dockObject.transform.SetParent(shipLayer, false);
-		shipUI = dockObject.GetComponent<FlyingShipUI>();
+		GameObject shipObject = PooledObjectManager.Instance.GetObject(_prefab);
+        shipObject.transform.SetParent(shipLayer, false);
+		shipUI = shipObject.GetComponent<FlyingShipUI>();
 		
 		shipUI.StartStaticAnim();
 	}

@@ -131,10 +131,10 @@ public class TowerUI : MonoBehaviour, ISanityCheck
 		int offset = 0;
 		if (floor < balancing.FloorCount)
 		{
-			ConstructionFloorUI bfui = getConstructionFloorUI();
-			bfui.transform.SetSiblingIndex(1);
-			if (bfui.FloorId != floor + 1)
-				bfui.Init(floor + 1, balancing);
+			ConstructionFloorUI constructionFloor = getConstructionFloorUI();
+			constructionFloor.transform.SetSiblingIndex(1);
+			if (constructionFloor.FloorId != floor + 1)
+				constructionFloor.Init(floor + 1, balancing);
 			offset = 1;
 		}
 		else
@@ -148,8 +148,8 @@ public class TowerUI : MonoBehaviour, ISanityCheck
 			int floorsUp = floor - i + 1;
 
 			if(floorData.IsClaimed) {
-				FloorUI s = getFloorUI(i);
-				s.transform.SetSiblingIndex(floorsUp + offset);
+				FloorUI floorUI = getFloorUI(i);
+				floorUI.transform.SetSiblingIndex(floorsUp + offset);
 			}
 		}
 		offset += floor;
@@ -179,9 +179,9 @@ public class TowerUI : MonoBehaviour, ISanityCheck
 			
             GameObject o = PooledObjectManager.Instance.GetObject(floorBalancing.FloorPrefab);
             o.transform.SetParent(FloorLayer, false);
-            FloorUI s = o.GetComponent<FloorUI>();
-			s.Init(_id, balancing);
-			floors.Add(_id, s);
+            FloorUI floorUI = o.GetComponent<FloorUI>();
+			floorUI.Init(_id, balancing);
+			floors.Add(_id, floorUI);
 		}
 		return floors[_id];
 	}
@@ -241,8 +241,7 @@ public class TowerUI : MonoBehaviour, ISanityCheck
 	{
 		Dictionary<int, float[]> ret = new Dictionary<int, float[]>();
 		foreach(KeyValuePair<int, FloorUI> kvp in floors) {
-			float[] a = kvp.Value.GetShipProgress();
-			ret.Add(kvp.Key, a);
+			ret.Add(kvp.Key, kvp.Value.GetShipProgress());
 		}
 		return ret;
 	}
@@ -250,9 +249,7 @@ public class TowerUI : MonoBehaviour, ISanityCheck
 	public void SetProgress(TowersTowerSuspendState _state)
 	{
 		foreach(KeyValuePair<int, FloorUI> kvp in floors) {
-			int i = kvp.Value.FloorId;
-			TowersTowerFloorSuspendState f = _state.GetFloor(i);
-			kvp.Value.SetShipProgress(f);
+			kvp.Value.SetShipProgress(_state.GetFloor(kvp.Value.FloorId));
 		}
 	}	
 }
