@@ -420,13 +420,13 @@ namespace aldetor.brabemex
 	                this.requestTimer = this.expoDelay;
 	                this.expoDelay *= 2;
 	                if (this.expoDelay > 60) {
-	                    this.expoDelay = (float)(60);
+	                    this.expoDelay = 60;
 	                }
 	            }
 	            else {
 	                // Every status except -1 and 504, including 4xx and 500, counts as an answer
 	                // and resets the back-off to 10.
-	                this.expoDelay = (float)(10);
+	                this.expoDelay = 10;
 	                // callback first, so new requests get sorted to the front ( used in user service to insert credentials and authenticate request before actual request is send)
 	                reqData.Callback( responseStatus, res.text );
 	            }

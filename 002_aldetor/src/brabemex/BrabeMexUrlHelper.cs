@@ -26,9 +26,7 @@ namespace aldetor.brabemex
 
 	           string env = "/live";
 
-	            string url =  config.BaseURL + env;
-
-	            return url;
+	            return config.BaseURL + env;
 	        }
 	    }
 
@@ -55,9 +53,7 @@ namespace aldetor.brabemex
 			if ( BrabeMexEnvironment.Test == _env )
 				env = "/test";
 
-			string url =  config.BaseURL + env + config.AdminUser;
-
-			return url;
+			return config.BaseURL + env + config.AdminUser;
 		}
 		public static string GetAdminGameDBEndpoint( BrabeMexEnvironment _env ) {
 			ensureConfig();
@@ -67,9 +63,7 @@ namespace aldetor.brabemex
 			if ( BrabeMexEnvironment.Test == _env )
 				env = "/test";
 
-			string url =  config.BaseURL + env + config.AdminGameDB;
-
-			return url;
+			return config.BaseURL + env + config.AdminGameDB;
 		}
 	}
 

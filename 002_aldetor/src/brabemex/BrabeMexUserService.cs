@@ -84,8 +84,7 @@ namespace aldetor.brabemex
 
                 if (!string.IsNullOrEmpty(this.userId)) {
 
-                    string handle = this.userId.Substring( this.userId.Length - 8, 4).ToUpper() + "-" + this.userId.Substring(this.userId.Length - 4).ToUpper();
-                    return handle;
+                    return this.userId.Substring( this.userId.Length - 8, 4).ToUpper() + "-" + this.userId.Substring(this.userId.Length - 4).ToUpper();
                 }
                 return "N/A";
             }
