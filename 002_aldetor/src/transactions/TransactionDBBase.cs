@@ -74,7 +74,7 @@ namespace aldetor.transactions
         /// </summary>
         private void serialize(DataStream _stream)
         {
-            _stream.Write((int)1);
+            _stream.Write(1);
             _stream.Write(latestTransaction);
             serialize_internal(_stream);
         }
@@ -89,8 +89,7 @@ namespace aldetor.transactions
 
             if (version == 1)
             {
-                var transaction = stream.ReadULong();
-                return transaction;
+                return stream.ReadULong();
             }
             else
             {
@@ -104,7 +103,7 @@ namespace aldetor.transactions
 
             if (version == 1)
             {
-                latestTransaction = (ulong)_stream.ReadULong();
+                latestTransaction = _stream.ReadULong();
                 lastSavedTransaction = latestTransaction;
             }
 
@@ -159,8 +158,8 @@ namespace aldetor.transactions
                 return null;
             }
 
-            byte[] hashA = new byte[16];
-            int read = fileStream.Read(hashA, 0, 16);
+            byte[] storedHash = new byte[16];
+            int read = fileStream.Read(storedHash, 0, 16);
             if (read != 16)
             {
                 fileStream.Close();
@@ -169,9 +168,9 @@ namespace aldetor.transactions
             fileStream.Close();
 
             MD5CryptoServiceProvider provider = new MD5CryptoServiceProvider();
-            byte[] hashB = provider.ComputeHash(result);
+            byte[] computedHash = provider.ComputeHash(result);
 
-            if (!DataUtil.CompareByteArray(hashB, hashA))
+            if (!DataUtil.CompareByteArray(computedHash, storedHash))
             {
                 return null;
             }

@@ -133,15 +133,14 @@ public class TransactionV1Manager
         }
 
         byte[] _testHash;
-        using (MD5CryptoServiceProvider tmpHash = new MD5CryptoServiceProvider()) {
-            _testHash = tmpHash.ComputeHash(_data);
+        using (MD5CryptoServiceProvider md5 = new MD5CryptoServiceProvider()) {
+            _testHash = md5.ComputeHash(_data);
         }
         if (!DataUtil.CompareByteArray(_hash, _testHash)) {
             return null;
         }
         
-        TransactionV1 transaction = Deserialize(new MemoryStream(_data));
-        return transaction;
+        return Deserialize(new MemoryStream(_data));
     }
 }
 }

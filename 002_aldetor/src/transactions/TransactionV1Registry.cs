@@ -36,8 +36,7 @@ namespace aldetor.transactions
 
         public int GetTypeOfTransaction(TransactionV1 _transaction)
         {
-			Type t = _transaction.GetType();
-			return GetTypeOfTransaction(t);
+			return GetTypeOfTransaction(_transaction.GetType());
         }
 
         public int GetTypeOfTransaction(Type _type)
