@@ -87,8 +87,7 @@ namespace aldetor.cheats
 
                     if (_ok)
                     {
-                        var __result = _category.Call();
-                        this.showResult(_category, __result);
+                        this.showResult(_category, _category.Call());
                     }
                 };
 
@@ -104,8 +103,7 @@ namespace aldetor.cheats
 
                     if (_answer.Valid)
                     {
-                        var __result = _category.Call(_answer.Answer);
-                        this.showResult(_category, __result);
+                        this.showResult(_category, _category.Call(_answer.Answer));
                     }
                 };
 

@@ -32,7 +32,7 @@ namespace aldetor.objectpool
             string warning = string.Empty;
             if (pooledCount > 10)
             {
-                float freeAmount = (float)this.pool.Count / (float)pooledCount;
+                float freeAmount = (float)this.pool.Count / pooledCount;
 
                 if (freeAmount < 0.25f)
                 {
@@ -84,11 +84,11 @@ namespace aldetor.objectpool
 
         public void ReleaseObject(GameObject _obj)
         {
-            Poolable obj = _obj.GetComponent(type) as Poolable;
+            Poolable poolable = _obj.GetComponent(type) as Poolable;
 
-            if (obj != null)
+            if (poolable != null)
             {
-                obj.OnPooledRelease();
+                poolable.OnPooledRelease();
             }
 
             if (_obj.transform.parent != container)

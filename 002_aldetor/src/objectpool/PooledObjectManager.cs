@@ -19,8 +19,7 @@ namespace aldetor.objectpool
             {
                 if (instance == null)
                 {
-                    GameObject obj = new GameObject("PooledObjectManager");
-                    instance = obj.AddComponent<PooledObjectManager>();
+                    instance = new GameObject("PooledObjectManager").AddComponent<PooledObjectManager>();
                 }
                 return instance;
             }

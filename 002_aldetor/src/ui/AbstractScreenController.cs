@@ -177,8 +177,8 @@ namespace aldetor.ui
 
         public void PopAllScreens()
         {
-            int num = ScreenCount;
-            for (int i = 0; i < num; ++i)
+            int screenCount = ScreenCount;
+            for (int i = 0; i < screenCount; ++i)
             {
                 PopScreen();
             }
@@ -218,11 +218,10 @@ namespace aldetor.ui
                 
                 if (screenStack.Count > 0)
                 {
-                    ScreenStackEntry entry = screenStack[screenStack.Count - 1];
-                    IScreen controller = entry.screen;
+                    IScreen screen = screenStack[screenStack.Count - 1].screen;
 
-                    controller.OnShow(false);
-                    currentScreen = controller;
+                    screen.OnShow(false);
+                    currentScreen = screen;
                 }
                 
                 NotifyScreenChanged();

@@ -92,8 +92,7 @@ namespace aldetor.ui
             this.intCache.Clear();
             this.intCache.Add(_val);
             
-            string __src = this.getLocalizedText();
-            this.setTextInternal(__src.Replace("##1##", _val.ToString()));
+            this.setTextInternal(this.getLocalizedText().Replace("##1##", _val.ToString()));
         }
         
         public void SetText(string _text)
@@ -102,8 +101,7 @@ namespace aldetor.ui
             this.stringCache.Clear();
             this.stringCache.Add(_text);
             
-            string __src = this.getLocalizedText();
-            this.setTextInternal(__src.Replace("##1##", _text));
+            this.setTextInternal(this.getLocalizedText().Replace("##1##", _text));
         }
 
         public void SetText(int _v1, int _v2)
@@ -123,8 +121,7 @@ namespace aldetor.ui
             this.stringCache.Add(_text1);
             this.stringCache.Add(_text2);
 
-            string __src = this.getLocalizedText();
-            this.setTextInternal(__src.Replace("##1##", _text1).Replace("##2##", _text2));
+            this.setTextInternal(this.getLocalizedText().Replace("##1##", _text1).Replace("##2##", _text2));
         }
 
         public void SetText(string _text1, string _text2, string _text3)
@@ -135,8 +132,7 @@ namespace aldetor.ui
             this.stringCache.Add(_text2);
             this.stringCache.Add(_text3);
                 
-            string __src = this.getLocalizedText();
-            this.setTextInternal(__src.Replace("##1##", _text1).Replace("##2##", _text2).Replace("##3##", _text3));
+            this.setTextInternal(this.getLocalizedText().Replace("##1##", _text1).Replace("##2##", _text2).Replace("##3##", _text3));
         }
 
         public void SetText(string _text1, string _text2, string _text3, string _text4)
@@ -148,8 +144,7 @@ namespace aldetor.ui
             this.stringCache.Add(_text3);
             this.stringCache.Add(_text4);
                 
-            string __src = this.getLocalizedText();
-            this.setTextInternal(__src.Replace("##1##", _text1).Replace("##2##", _text2).Replace("##3##", _text3).Replace("##4##", _text4));
+            this.setTextInternal(this.getLocalizedText().Replace("##1##", _text1).Replace("##2##", _text2).Replace("##3##", _text3).Replace("##4##", _text4));
         }
     }
 }

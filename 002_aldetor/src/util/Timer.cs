@@ -19,8 +19,7 @@ namespace aldetor.util
                 // AddComponent runs Awake, which sets instance.
                 if (instance == null)
                 {
-                    GameObject obj = new GameObject("Timer");
-                    obj.AddComponent<Timer>();
+                    new GameObject("Timer").AddComponent<Timer>();
                 }
                 return instance;
             }
