@@ -71,12 +71,12 @@ public class FBManager : MonoBehaviour {
 	{
 		// The list is swapped for a fresh one before invoking, so an action that queues another
 		// action adds it to the new list rather than to the one being looped over.
-		List <System.Action> temp = delayedInitCallbacks;
+		List <System.Action> callbacks = delayedInitCallbacks;
 
 		delayedInitCallbacks = new List<System.Action> ();
-		for (int i = 0; i < temp.Count; i++)
+		for (int i = 0; i < callbacks.Count; i++)
 		{
-			temp [i].Invoke ();	
+			callbacks [i].Invoke ();	
 		}
 	}
 
